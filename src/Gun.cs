@@ -170,7 +170,7 @@ public class Gun : MonoBehaviour
 	/// <param name="hit">Hit.</param>
 	private void LocalHit (RaycastHit hit)
 	{
-		if (hit.transform.tag == "HitBox") {
+		if (hit.transform.tag == "Hitbox") {
 		} else {
 			LocalImpact (hit);
 		}

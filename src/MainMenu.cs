@@ -63,7 +63,9 @@ public class MainMenu : Manager<MainMenu>
     // Use this for initialization
     void Start()
     {
-
+        AuthManager.GetInstance().OnEarlyLogin_SUCCESS += () => OpenPage(AuthManager.loggedIn || AuthManager.isGuest ? Pages.MainPage : Pages.HomePage);
+        AuthManager.GetInstance().OnOldVersion += () => OpenPopUp("A new version is available, please update the game");
+        AuthManager.GetInstance().OnEarlyLogin_FAIL += OpenPopUp;
     }
 
     //Open Page

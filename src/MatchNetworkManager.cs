@@ -916,7 +916,7 @@ public class MatchNetworkManager : Photon.MonoBehaviour
 
         if (gameMode == GameMode.TDM)
         {
-            lastGameWon = (winner == 0) ? 0 : (OwnerPlayersTeam == (Team)winner) ? 1 : -1;
+            lastGameWon = (winner == 0) ? -1 : (OwnerPlayersTeam == (Team)winner) ? 1 : 0;
 
             Manager<GameMenu>.Instance.OpenPage(GameMenuSpace.Pages.GameOver, lastGameWon);
         }

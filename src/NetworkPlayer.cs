@@ -141,7 +141,7 @@ public class NetworkPlayer : Photon.PunBehaviour
         {
             _isDead = true;
             motionController.crossFade(Manager<MecanimHashHandler>.GetInstance().DeathAnim(), 0.2f, 1, 0);
-            motionController.crossFade(mecHash.getStandMoveState(), 0.1f, 0);
+            motionController.crossFade(mecHash.getStandMoveState(0f), 0.1f, 0);
             hasInitProxy = true;
             return;
         }
@@ -389,7 +389,7 @@ public class NetworkPlayer : Photon.PunBehaviour
             case PlayerNetworkEvents.OnDead:
                 _isDead = true;
                 motionController.crossFade(Manager<MecanimHashHandler>.GetInstance().DeathAnim(), 0.2f, 1, 0);
-                motionController.crossFade(mecHash.getStandMoveState(),0.1f, 0);
+                motionController.crossFade(mecHash.getStandMoveState(0f),0.1f, 0);
                 break;
             case PlayerNetworkEvents.Revive:
                 if (!playerTransform.gameObject.activeInHierarchy)

@@ -83,8 +83,7 @@ public class SoundManager : Manager<SoundManager>
             return false;
 
         Instance.musicOn = !Instance.musicOn;
-        // Music state is saved through SetSound, the same call the sound toggle uses.
-        Manager<UserManager>.GetInstance().SetSound(Instance.musicOn);
+        Manager<UserManager>.GetInstance().SetMusic(Instance.musicOn);
 
         return Instance.musicOn;
     }

@@ -1,0 +1,7 @@
+/// <summary>
+/// Build indices, as LevelManager.Levels.
+/// </summary>
+public enum Scenes
+{
+    Matchmaking = 3
+}

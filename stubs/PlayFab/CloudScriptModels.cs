@@ -1,0 +1,8 @@
+// Stand-in for PlayFab (PlayFab.CloudScriptModels): MainMenu imports the namespace and uses nothing from it.
+namespace PlayFab.CloudScriptModels
+{
+    public class ExecuteFunctionRequest
+    {
+        public string FunctionName { get; set; }
+    }
+}
