@@ -14,9 +14,14 @@ public class DamageReceiver : Photon.MonoBehaviour
 
     private float maxHealth;
     private float health;
-    // The master's record: no more damage until Revive.
-    private bool isDead;
+    // Kept by the master only: no more damage until Revive.
+    private bool dead;
     private Transform player;
+
+    public bool isDead
+    {
+        get { return dead; }
+    }
 
     public void Initialize(int _health)
     {
@@ -33,7 +38,7 @@ public class DamageReceiver : Photon.MonoBehaviour
     public void Revive()
     {
         health = maxHealth;
-        isDead = false;
+        dead = false;
     }
 
     /// <summary>
@@ -52,7 +57,7 @@ public class DamageReceiver : Photon.MonoBehaviour
     {
         // The master may not have built this player yet, and a disabled player (match over) has
         // its model switched off.
-        if (isDead || player == null || !player.gameObject.activeInHierarchy)
+        if (dead || player == null || !player.gameObject.activeInHierarchy)
             return;
         health -= amount;
         if (health > 0)
@@ -60,7 +65,7 @@ public class DamageReceiver : Photon.MonoBehaviour
             photonView.RPC("Damaged", photonView.owner, amount);
             return;
         }
-        isDead = true;
+        dead = true;
         MatchNetworkManager.GetInstance().RegisterDeath(shooterID, photonView.ownerId);
         photonView.RPC("Die", photonView.owner);
     }

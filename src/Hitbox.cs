@@ -24,11 +24,11 @@ public class Hitbox : MonoBehaviour
 
     /// <summary>
     /// True when the damage landed: not on the local player's own model, nor on a dead or
-    /// disabled player.
+    /// disabled player (the master knows of a death before the others do).
     /// </summary>
     public bool Damage(Vector3 shootPosition, float amount)
     {
-        if (receiver == null || netPlayer.photonView.isMine || netPlayer.isDead || netPlayer.isDisabled)
+        if (receiver == null || netPlayer.photonView.isMine || netPlayer.isDead || netPlayer.isDisabled || receiver.isDead)
             return false;
         receiver.TakeDamage(amount);
         return true;

@@ -351,9 +351,8 @@ public static class PhotonNetwork
     internal static void ExecuteRpc(PhotonView view, string method, object[] args, PhotonPlayer sender)
     {
         bool found = false;
-        foreach (UnityEngine.MonoBehaviour behaviour in view.gameObject.GetComponentsInChildren<UnityEngine.MonoBehaviour>(true))
+        foreach (UnityEngine.MonoBehaviour behaviour in view.GetComponents<UnityEngine.MonoBehaviour>())
         {
-            if (behaviour.gameObject != view.gameObject) continue;
             MethodInfo m = FindRpcMethod(behaviour.GetType(), method, args.Length);
             if (m == null) continue;
             found = true;

@@ -169,6 +169,7 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Behaviours())
                 if (b.live && b.started)
                     Message(b, "FixedUpdate");
+            Guard(Physics.StepFrame);
             foreach (MonoBehaviour b in Behaviours())
                 if (b.live && b.started)
                     Message(b, "Update");

@@ -38,27 +38,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        [SerializeField] private Material[] m_Materials = new Material[0];
-
-        public Material material
-        {
-            get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-            set
-            {
-                if (m_Materials.Length == 0)
-                {
-                    m_Materials = new Material[1];
-                }
-                m_Materials[0] = value;
-            }
-        }
-
-        // As in Unity, the getter hands out a copy: assign the array back to change it.
-        public Material[] materials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
-        }
+        public Material material;
     }
 
     public class SkinnedMeshRenderer : Renderer
