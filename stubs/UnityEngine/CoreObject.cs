@@ -461,7 +461,7 @@ namespace UnityEngine
 
         static bool IsCopied(FieldInfo f, bool engineType)
         {
-            if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.IsNotSerialized)
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(NonSerializedAttribute), false))
                 return false;
             if (engineType)
                 return true;
