@@ -103,7 +103,7 @@ namespace UnityEngine
             return prefabs.TryGetValue(name, out GameObject p) ? p : null;
         }
 
-        internal static IEnumerable<GameObject> SceneObjects()
+        public static IEnumerable<GameObject> SceneObjects()
         {
             return objects.Where(o => !o.destroyed).ToArray();
         }
