@@ -1,0 +1,10 @@
+using Xunit;
+
+public class SmokeTests : GameTest
+{
+    [Fact]
+    public void HomePageOpensAtStart()
+    {
+        Assert.True(Active("HomePage/MainPanel"));
+    }
+}
