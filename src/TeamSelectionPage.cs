@@ -75,10 +75,12 @@ public class TeamSelectionPage : Page {
 		if(Time.time < lastSelectionTime + 3)
 			return;
 
+		// Loading first: on the master a full team's TeamFull runs at once and brings the
+		// selection back.
+		SetState(PageState.Loading);
+
 		MatchNetworkManager.GetInstance().
 		SelectTeam(choice);
-		
-		SetState(PageState.Loading);
 		lastSelectionTime = (int)Time.time;
 
 		CancelInvoke("UpdateCount");
