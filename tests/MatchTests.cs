@@ -337,7 +337,15 @@ public class MatchTests : GameTest
     [Fact]
     public void PrototypeJoinsOrCreatesItsRoom()
     {
-        EngineHost.RegisterScene(4, "Prototype", () => new GameObject("PrototypeNetwork").AddComponent<PrototypeNetwork>().gameMode = GameMode.TDM);
+        MatchNetworkManager match = null;
+        EngineHost.RegisterScene(4, "Prototype", () =>
+        {
+            new GameObject("PrototypeNetwork").AddComponent<PrototypeNetwork>().gameMode = GameMode.TDM;
+            // The match is set up by PrototypeNetwork once in the room, not by its own Start.
+            GameObject go = new GameObject("MatchNetworkManager", typeof(PhotonView));
+            match = go.AddComponent<MatchNetworkManager>();
+            match.enabled = false;
+        });
         UnityEngine.SceneManagement.SceneManager.LoadScene(4);
         // As in a process started in the prototype scene: no lobby manager has asked for the lobby.
         PhotonNetwork.autoJoinLobby = false;
@@ -346,6 +354,8 @@ public class MatchTests : GameTest
         Assert.Equal(6, PhotonNetwork.room.MaxPlayers);
         Assert.Equal((byte)GameMode.TDM, PhotonNetwork.room.CustomProperties["GameMode"]);
         Assert.StartsWith("localPlayer", PhotonNetwork.playerName);
+        Assert.True(match.isReady);
+        Assert.Equal(true, PhotonNetwork.room.CustomProperties["GameSetup"]);
     }
 
     [Fact]
