@@ -130,7 +130,9 @@ public class HomePage : Page
             AuthManager.LocalUser user = new AuthManager.LocalUser();
             user.userName = log_Username.text;
             user.password = log_Password.text;
-            AuthManager.GetInstance().SaveLocalUser(user);
+            // A registration or AuthManager.QuickLogin leaves the login fields empty: keep what is saved.
+            if (user.userName != string.Empty)
+                AuthManager.GetInstance().SaveLocalUser(user);
 
             log_Username.text = string.Empty;
             log_Password.text = string.Empty;
