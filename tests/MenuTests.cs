@@ -234,9 +234,15 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void MenuBuyCharacterTakesCoinsAndRefusesOwnedOrUnaffordable()
+    public void MenuBuyWeaponAndCharacterTakeCoinsAndRefuseOwnedOrUnaffordable()
     {
         Register();
+        Manager<UserManager>.Instance.addVirtualCurrency("CO", 1500);
+        Run("wait 0.1");
+        Assert.Contains("= True", Run("call Managers BuyWeapon 1 false"));
+        Run("wait 0.5");
+        Assert.Equal(1000, Balance("amy", "CO"));
+        Assert.True(Weapon("pistol_02").unlocked);
         CharacterManager characters = Manager<CharacterManager>.Instance;
         Assert.Contains("= False", Run("call Managers BuyCharacter " + characters.selectedIndex));
         int locked = characters.allCharacters.FindIndex(c => !c.data.unlocked);
