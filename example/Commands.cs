@@ -30,7 +30,7 @@ public static class GameHost
     /// <summary>
     /// A fresh engine with the scenes and prefabs registered; the main menu is loaded and started.
     /// </summary>
-    public static void Setup(string dataFolder = null)
+    public static void Setup(string dataFolder = null, int firstScene = 2)
     {
         EngineHost.Reset();
         if (dataFolder != null)
@@ -42,9 +42,10 @@ public static class GameHost
         EngineHost.RegisterScene(1, "Loading", GameScene.BuildLoading);
         EngineHost.RegisterScene(2, "MainMenu", MenuScene.Build);
         EngineHost.RegisterScene(3, "Game", GameScene.Build);
+        EngineHost.RegisterScene(4, "Prototype", GameScene.BuildPrototype);
         Prefabs.RegisterAll();
         sentShown = 0;
-        SceneManager.LoadScene(2);
+        SceneManager.LoadScene(firstScene);
         EngineHost.Step(2);
     }
 

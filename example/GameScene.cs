@@ -41,6 +41,26 @@ public static class GameScene
         Make.Box(null, "SouthWall", new Vector3(0f, 2.5f, -20f), new Vector3(60f, 5f, 1f));
     }
 
+    /// <summary>
+    /// The prototype scene (4): the managers with a character chosen in the inspector, the game
+    /// scene whose match PrototypeNetwork sets up once in its room, and a zombie before each red
+    /// spawn point for the melee.
+    /// </summary>
+    public static void BuildPrototype()
+    {
+        CharacterManager characters = MenuScene.Managers();
+        characters.selectedIndex = 0;
+        Build();
+        GameObject.FindObjectOfType<MatchNetworkManager>().enabled = false;
+        PrototypeNetwork prototype = new GameObject("PrototypeNetwork").AddComponent<PrototypeNetwork>();
+        prototype.gameMode = OneShotMP.GameMode.TDM;
+        prototype.playerPrefab = "Player";
+        foreach (Transform spawn in GameObject.FindObjectOfType<SpawnManager>().tdm_RedHolder)
+        {
+            Make.Box(null, "Zombie" + spawn.name, spawn.position + spawn.forward * 0.8f + Vector3.up, new Vector3(0.6f, 2f, 0.6f)).gameObject.AddComponent<ZombieAI>();
+        }
+    }
+
     static void Menu()
     {
         GameObject root = new GameObject("GameMenu");

@@ -35,7 +35,7 @@ public static class MenuScene
     /// <summary>
     /// One object with every manager the game scene reads too; GameManager keeps it across scenes.
     /// </summary>
-    static void Managers()
+    public static CharacterManager Managers()
     {
         GameObject go = new GameObject("Managers");
         go.AddComponent<GameManager>().isMultiplayer = true;
@@ -71,6 +71,7 @@ public static class MenuScene
         hashes.highVault = new MecAnim();
         hashes.climb = new MecAnim();
         go.AddComponent<LevelManager>();
+        return characters;
     }
 
     static Character NewCharacter(string id, int model, int skin)

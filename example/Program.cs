@@ -1,5 +1,6 @@
 // The start: sets the game up and reads commands, one a line, from the file given as the first
-// argument or from stdin, printing what each one shows.
+// argument or from stdin, printing what each one shows. `--scene 4` starts in the prototype scene
+// instead of the main menu, as pressing Play in that scene would.
 using System;
 using System.IO;
 
@@ -7,7 +8,13 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        GameHost.Setup();
+        int scene = 2;
+        if (args.Length > 1 && args[0] == "--scene")
+        {
+            scene = int.Parse(args[1]);
+            args = args[2..];
+        }
+        GameHost.Setup(null, scene);
         TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
         bool typed = args.Length == 0 && !Console.IsInputRedirected;
 

@@ -14,5 +14,6 @@ public class ZombieAI : MonoBehaviour
         hitCount++;
         lastHitIndex = hitIndex;
         transform.position += direction.normalized * pushDistance;
+        Debug.Log(name + " hit");
     }
 }

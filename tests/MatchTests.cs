@@ -337,41 +337,28 @@ public class MatchTests : GameTest
     [Fact]
     public void PrototypeJoinsOrCreatesItsRoom()
     {
-        MatchNetworkManager match = null;
-        EngineHost.RegisterScene(4, "Prototype", () =>
-        {
-            new GameObject("PrototypeNetwork").AddComponent<PrototypeNetwork>().gameMode = GameMode.TDM;
-            // The match is set up by PrototypeNetwork once in the room, not by its own Start.
-            GameObject go = new GameObject("MatchNetworkManager", typeof(PhotonView));
-            match = go.AddComponent<MatchNetworkManager>();
-            match.enabled = false;
-        });
-        UnityEngine.SceneManagement.SceneManager.LoadScene(4);
-        // As in a process started in the prototype scene: no lobby manager has asked for the lobby.
-        PhotonNetwork.autoJoinLobby = false;
+        GameHost.Setup(dataFolder, 4);
         Run("wait 0.5");
         Assert.Equal("asd", PhotonNetwork.room.Name);
         Assert.Equal(6, PhotonNetwork.room.MaxPlayers);
         Assert.Equal((byte)GameMode.TDM, PhotonNetwork.room.CustomProperties["GameMode"]);
         Assert.StartsWith("localPlayer", PhotonNetwork.playerName);
-        Assert.True(match.isReady);
+        Assert.True(MatchNetworkManager.GetInstance().isReady);
         Assert.Equal(true, PhotonNetwork.room.CustomProperties["GameSetup"]);
     }
 
     [Fact]
     public void MeleeHitPushesZombieInSensor()
     {
-        GameObject player = PlayRed();
-        Transform sensor = player.GetComponentInChildren<SensorToolkit.TriggerSensor>().transform;
-        ZombieAI zombie = null;
-        EngineHost.Build(() =>
-        {
-            zombie = new GameObject("Zombie", typeof(BoxCollider)).AddComponent<ZombieAI>();
-            zombie.transform.position = sensor.position;
-        });
+        GameHost.Setup(dataFolder, 4);
+        Run("wait 3");
+        Run("call TeamSelectionPage PickTeam 1");
+        Run("call SpawnPage Spawn");
+        GameObject player = PlayerOf(PhotonNetwork.player);
+        ZombieAI zombie = player.GetComponentInChildren<SensorToolkit.TriggerSensor>().GetDetectedComponent<ZombieAI>().Single();
         Vector3 start = zombie.transform.position;
 
-        player.GetComponent<PlayerController>().SetAbility(PlayerController.AbilityType.Combat);
+        Run("call Player(Clone) SetAbility Combat");
         Run("wait 1");
         Assert.Equal(1, zombie.hitCount);
         Assert.Equal(start + Model(player).forward * zombie.pushDistance, zombie.transform.position);

@@ -426,11 +426,12 @@ namespace UnityEngine
             return null;
         }
 
+        // Like a message sent to every active object: a disabled component gets it too.
         public static void Broadcast(string method, params object[] args)
         {
             args = args ?? new object[] { null };
             foreach (MonoBehaviour b in Behaviours())
-                if (b.live)
+                if (b.awoken && !b.destroyed && b.gameObject.activeInHierarchy)
                     Call(b, method, args);
         }
 
