@@ -134,20 +134,12 @@ public static class GameHost
     #region Objects
 
     /// <summary>
-    /// Every live GameObject of the scene, active or not, in the order they were made.
-    /// </summary>
-    public static IEnumerable<GameObject> SceneObjects()
-    {
-        return EngineHost.SceneObjects();
-    }
-
-    /// <summary>
     /// The one scene object with that name, or whose path ends with "Parent/Child".
     /// </summary>
     public static GameObject Find(string nameOrPath)
     {
         string[] parts = nameOrPath.Split('/');
-        List<GameObject> found = SceneObjects().Where(go => EndsWith(go.transform, parts)).ToList();
+        List<GameObject> found = EngineHost.SceneObjects().Where(go => EndsWith(go.transform, parts)).ToList();
         if (found.Count == 0)
         {
             throw new CommandException("no object '" + nameOrPath + "'");
@@ -261,7 +253,7 @@ public static class GameHost
     // What a player would read: each active Text, and the values of the input fields and sliders.
     static void Show()
     {
-        foreach (GameObject go in SceneObjects().Where(o => o.transform.parent == null).ToList())
+        foreach (GameObject go in EngineHost.SceneObjects().Where(o => o.transform.parent == null).ToList())
         {
             Show(go);
         }
@@ -402,23 +394,17 @@ public static class GameHost
 
     static MethodInfo RpcMethod(int viewID, string method, int argCount)
     {
-        PhotonView view = SceneObjects().Select(go => go.GetComponent<PhotonView>()).FirstOrDefault(v => v != null && v.viewID == viewID);
+        PhotonView view = PhotonServer.FindView(viewID);
         if (view == null)
         {
             throw new CommandException("no PhotonView " + viewID);
         }
         foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>())
         {
-            for (Type t = b.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            MethodInfo m = EngineHost.FindMethod(b.GetType(), method, argCount, typeof(PunRPC));
+            if (m != null)
             {
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    ParameterInfo[] ps = m.GetParameters();
-                    if (m.Name == method && m.IsDefined(typeof(PunRPC), true) && argCount <= ps.Length && ps.Skip(argCount).All(p => p.IsOptional))
-                    {
-                        return m;
-                    }
-                }
+                return m;
             }
         }
         throw new CommandException("view " + viewID + " has no [PunRPC] " + method + " taking " + argCount + " argument(s)");

@@ -26,7 +26,7 @@ public class MatchTests : GameTest
 
     static GameObject PlayerOf(PhotonPlayer owner)
     {
-        return GameHost.SceneObjects().First(go => go.GetComponent<PlayerController>() != null && go.GetComponent<PhotonView>().ownerId == owner.ID);
+        return EngineHost.SceneObjects().First(go => go.GetComponent<PlayerController>() != null && go.GetComponent<PhotonView>().ownerId == owner.ID);
     }
 
     static PhotonPlayer Peer(string nick)
@@ -168,7 +168,7 @@ public class MatchTests : GameTest
         Run("press Fire");
         Assert.Equal("29", Text("Ammo/Current"));
         Run("wait 0.2");
-        Assert.Contains(GameHost.SceneObjects(), go => go.name.StartsWith("BulletHit") && go.transform.position.z > 19f);
+        Assert.Contains(EngineHost.SceneObjects(), go => go.name.StartsWith("BulletHit") && go.transform.position.z > 19f);
 
         Run("press Reload");
         Run("wait 2.6");

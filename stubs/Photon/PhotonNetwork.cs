@@ -353,45 +353,14 @@ public static class PhotonNetwork
         bool found = false;
         foreach (UnityEngine.MonoBehaviour behaviour in view.GetComponents<UnityEngine.MonoBehaviour>())
         {
-            MethodInfo m = FindRpcMethod(behaviour.GetType(), method, args.Length);
+            MethodInfo m = EngineHost.FindMethod(behaviour.GetType(), method, args.Length, typeof(PunRPC));
             if (m == null) continue;
             found = true;
-            ParameterInfo[] ps = m.GetParameters();
-            object[] callArgs = new object[ps.Length];
-            for (int i = 0; i < ps.Length; i++)
-            {
-                callArgs[i] = i < args.Length ? args[i] : ps[i].DefaultValue;
-            }
-            try
-            {
-                m.Invoke(behaviour, callArgs);
-            }
-            catch (TargetInvocationException e)
-            {
-                Debug.LogException(e.InnerException);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+            EngineHost.Invoke(behaviour, m, args, false);
         }
         if (!found)
         {
             Debug.LogError("PhotonView " + view.viewID + ": no [PunRPC] method " + method + " taking " + args.Length + " argument(s)");
         }
-    }
-
-    private static MethodInfo FindRpcMethod(Type type, string method, int argCount)
-    {
-        for (Type t = type; t != null && t != typeof(UnityEngine.MonoBehaviour); t = t.BaseType)
-        {
-            foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (m.Name != method || !m.IsDefined(typeof(PunRPC), true)) continue;
-                ParameterInfo[] ps = m.GetParameters();
-                if (argCount <= ps.Length && ps.Skip(argCount).All(p => p.IsOptional)) return m;
-            }
-        }
-        return null;
     }
 }

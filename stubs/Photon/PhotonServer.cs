@@ -135,6 +135,11 @@ public static class PhotonServer
         });
     }
 
+    public static PhotonView FindView(int viewID)
+    {
+        return PhotonNetwork.FindView(viewID);
+    }
+
     public static PhotonPlayer FindPlayer(int id)
     {
         return PhotonPlayer.Find(id);

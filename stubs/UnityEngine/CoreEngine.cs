@@ -344,11 +344,14 @@ namespace UnityEngine
             c.gameObject.components.Remove(c);
         }
 
-        // Message methods by name: private ones and those of base classes too, the most derived first.
-        internal static MethodInfo FindMethod(Type type, string name, int argCount)
+        // Message methods by name: private ones and those of base classes too, the most derived first;
+        // with an attribute, only methods marked with it (Photon's [PunRPC]).
+        public static MethodInfo FindMethod(Type type, string name, int argCount, Type attribute = null)
         {
             foreach (MethodInfo m in Methods(type, name))
             {
+                if (attribute != null && !m.IsDefined(attribute, true))
+                    continue;
                 ParameterInfo[] ps = m.GetParameters();
                 int required = ps.Count(p => !p.IsOptional);
                 if (argCount >= required && argCount <= ps.Length)
@@ -400,7 +403,7 @@ namespace UnityEngine
             return true;
         }
 
-        static object Invoke(MonoBehaviour target, MethodInfo m, object[] args, bool message)
+        internal static object Invoke(MonoBehaviour target, MethodInfo m, object[] args, bool message)
         {
             ParameterInfo[] ps = m.GetParameters();
             object[] full = new object[ps.Length];

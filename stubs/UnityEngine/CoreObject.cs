@@ -459,13 +459,22 @@ namespace UnityEngine
             }
         }
 
+        // The engine's own components keep all their data; a script's, what Unity serializes.
         static bool IsCopied(FieldInfo f, bool engineType)
         {
-            if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(NonSerializedAttribute), false))
-                return false;
-            if (engineType)
-                return true;
-            return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+            return engineType ? Storable(f) : IsSerialized(f);
+        }
+
+        // Unity's rule for a script's data (Instantiate and JsonUtility): public or
+        // [SerializeField] fields, never delegates or [NonSerialized] ones.
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            return Storable(f) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+        }
+
+        static bool Storable(FieldInfo f)
+        {
+            return !typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsDefined(typeof(NonSerializedAttribute), false);
         }
 
         static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
