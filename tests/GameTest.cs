@@ -13,6 +13,12 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        Start();
+    }
+
+    // Also a later run of the game on the same data folder.
+    protected void Start()
+    {
         AuthManager.loggedIn = false;
         AuthManager.isGuest = false;
         AuthManager.noConnection = false;

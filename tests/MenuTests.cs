@@ -33,15 +33,6 @@ public class MenuTests : GameTest
         Run("wait 1.5");
     }
 
-    // A later run of the game on the same data folder (a new process starts with the statics cleared).
-    void Restart()
-    {
-        AuthManager.loggedIn = false;
-        AuthManager.isGuest = false;
-        UserManager.isInitialized = false;
-        GameHost.Setup(dataFolder);
-        Run("wait 0.2");
-    }
 
     // The account as the PlayFab server keeps it in its file.
     static JsonElement Server(string user)
@@ -103,7 +94,7 @@ public class MenuTests : GameTest
     {
         Register();
         string character = Manager<CharacterManager>.Instance.selectedCharacter;
-        Restart();
+        Start();
         Login("amy", "wrong");
         Assert.True(Active("LoginPanel"));
         Assert.Equal("Invalid username or password", Text("LogError"));
@@ -125,7 +116,7 @@ public class MenuTests : GameTest
         Register();
         Run("call SettingPage LogOut");
         Login("amy", "pass");
-        Restart();
+        Start();
         Assert.Contains("= True", Run("call AuthManager QuickLogin"));
         Run("wait 1");
         Assert.True(Active("MainPage"));
@@ -304,7 +295,7 @@ public class MenuTests : GameTest
         Run("set CameraEffect 2");
         Run("call SettingPage SetCameraEffect");
 
-        Restart();
+        Start();
         Guest();
         Run("call MainPage OpenPanel 4");
         Assert.Equal("OFF", Text("Sound"));
