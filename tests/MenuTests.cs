@@ -205,6 +205,8 @@ public class MenuTests : GameTest
     public void MenuRewardedAdUnlocksAndAnAdNotReadyShowsError()
     {
         Register();
+        Advertisement.Ready = true;
+        Advertisement.NextResult = ShowResult.Finished;
         Run("call MainPage OpenPanel 3");
         Run("call LoadoutPage Next 1");
         Run("call LoadoutPage BuyCurrent");

@@ -1,5 +1,6 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): no ad service; it is ready and reports the
-// result it is set to (a test may set Ready and NextResult), on a later frame.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): no ad service; it is never ready and shows
+// nothing, unless a test's own call sets Ready and NextResult; then it reports that result on a
+// later frame.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -18,15 +19,15 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static bool Ready = true;
-        public static ShowResult NextResult = ShowResult.Finished;
+        public static bool Ready;
+        public static ShowResult NextResult = ShowResult.Failed;
 
         static Advertisement()
         {
             EngineHost.Resetting += () =>
             {
-                Ready = true;
-                NextResult = ShowResult.Finished;
+                Ready = false;
+                NextResult = ShowResult.Failed;
             };
         }
 
