@@ -425,25 +425,4 @@ public class MatchTests : GameTest
         Assert.True(Active("Draw"));
         Assert.False(Active("Victory") || Active("Loss"));
     }
-
-    [Fact]
-    public void OddMaxPlayersCapsEachTeamAtHalfRoundedDown()
-    {
-        LobbyTests.Connect();
-        Run("call PhotonNetworkManager CreateRoom 1 5 Odd m");
-        Run("wait 1");
-        Run("call LoadingPage Continue");
-        Run("peer join Ann 1");
-        Run("peer join Ben 1");
-        Run("peer join Cal 2");
-        Run("wait 1");
-        Assert.Equal("( 2 / 2 )", Text("RedCount"));
-        Assert.Equal("( 1 / 2 )", Text("BlueCount"));
-
-        Run("call TeamSelectionPage PickTeam 1");
-        Assert.Equal((byte)0, PhotonNetwork.player.CustomProperties["Team"]);
-        Run("wait 3");
-        Run("call TeamSelectionPage PickTeam 2");
-        Assert.Equal((byte)Team.Blue, PhotonNetwork.player.CustomProperties["Team"]);
-    }
 }

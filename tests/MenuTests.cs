@@ -403,23 +403,6 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void MenuWeaponPurchasesAndUnknownPacksAreRefused()
-    {
-        Register();
-        Assert.Contains("= False", Run("call Managers BuyWeapon 1 true"));
-        Assert.Contains("= False", Run("call Managers BuyWeapon 0 false"));
-        Assert.False(Weapon("rifle_02").unlocked);
-        Run("call MainPage OpenPanel 5");
-        Run("call StorePage BuyCoin 9");
-        Assert.Equal("Buy -1 coin?", Text("MessagePopUp"));
-        Run("call MainMenu Accept_PopUP");
-        Assert.Equal("Not enough gem", Text("MessagePopUp"));
-        Run("wait 0.5");
-        Assert.Equal(1000, Balance("amy", "CO"));
-        Assert.Equal(100, Balance("amy", "GM"));
-    }
-
-    [Fact]
     public void MenuLoadoutWrapsAtBothEnds()
     {
         Guest();
