@@ -28,11 +28,6 @@ namespace ControlFreak2
             return pressedFrames.TryGetValue(name, out int frame) && frame == Time.frameCount;
         }
 
-        public static bool GetButton(string name)
-        {
-            return GetButtonDown(name);
-        }
-
         public static float GetAxis(string name)
         {
             return axes.TryGetValue(name, out float value) ? value : 0f;

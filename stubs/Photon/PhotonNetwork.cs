@@ -301,7 +301,7 @@ public static class PhotonNetwork
         }
     }
 
-    // Writes the observed components of the local views; the server side keeps what was written.
+    // Runs the observed components of the local views (they write their state).
     private static void SerializeViews()
     {
         foreach (GameObject go in EngineHost.SceneObjects().ToList())
@@ -310,7 +310,6 @@ public static class PhotonNetwork
             if (view == null || !go.activeInHierarchy || !view.isMine || view.ObservedComponents == null || view.ObservedComponents.Count == 0) continue;
             PhotonStream stream = new PhotonStream(true, null);
             CallObserved(view, stream, player);
-            PhotonServer.serialized[view.viewID] = stream.ToArray();
         }
     }
 

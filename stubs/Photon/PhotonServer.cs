@@ -1,6 +1,6 @@
 // Stand-in for Photon PUN classic's server side: an in-process server that keeps the rooms and lets the
 // host (the example's `peer` commands) or a test act as the other clients. What the local client sends
-// to others is recorded in Sent; what its views write in OnPhotonSerializeView in LastSerialized.
+// to others is recorded in Sent.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -24,7 +24,6 @@ public static class PhotonServer
     }
 
     internal static readonly List<Room> rooms = new List<Room>();
-    internal static readonly Dictionary<int, object[]> serialized = new Dictionary<int, object[]>();
     private static readonly List<Message> sent = new List<Message>();
 
     // False: connecting fails (OnFailedToConnectToPhoton).
@@ -35,7 +34,6 @@ public static class PhotonServer
         EngineHost.Resetting += () =>
         {
             rooms.Clear();
-            serialized.Clear();
             sent.Clear();
             Online = true;
         };
@@ -44,17 +42,6 @@ public static class PhotonServer
     public static IReadOnlyList<Message> Sent
     {
         get { return sent; }
-    }
-
-    public static IReadOnlyList<RoomInfo> Rooms
-    {
-        get { return rooms; }
-    }
-
-    public static object[] LastSerialized(int viewID)
-    {
-        object[] values;
-        return serialized.TryGetValue(viewID, out values) ? values : null;
     }
 
     public static Room AddRoom(string name, string masterNickName, int maxPlayers, Hashtable props, bool open = true, int playerCount = 1)

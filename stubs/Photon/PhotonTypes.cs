@@ -22,8 +22,7 @@ public enum CloudRegionCode
 public enum DisconnectCause
 {
     ExceptionOnConnect,
-    InvalidRegion,
-    DisconnectByServer
+    InvalidRegion
 }
 
 public enum ClientState
@@ -42,8 +41,7 @@ public enum PhotonTargets
     All,
     Others,
     MasterClient,
-    AllBuffered,
-    OthersBuffered
+    AllBuffered
 }
 
 [AttributeUsage(AttributeTargets.Method)]
@@ -73,13 +71,11 @@ public class NetworkingPeer
 public struct PhotonMessageInfo
 {
     public readonly PhotonPlayer sender;
-    public readonly double timestamp;
     public readonly PhotonView photonView;
 
     internal PhotonMessageInfo(PhotonPlayer sender, PhotonView view)
     {
         this.sender = sender;
-        timestamp = PhotonNetwork.time;
         photonView = view;
     }
 }
@@ -110,11 +106,6 @@ public class PhotonStream
             return null;
         }
         return data[readIndex++];
-    }
-
-    internal object[] ToArray()
-    {
-        return data.ToArray();
     }
 }
 

@@ -139,7 +139,6 @@ namespace PlayFab.ClientModels
 
     public enum UserDataPermission
     {
-        Private,
         Public
     }
 

@@ -3,6 +3,5 @@ namespace PlayFab.CloudScriptModels
 {
     public class ExecuteFunctionRequest
     {
-        public string FunctionName { get; set; }
     }
 }

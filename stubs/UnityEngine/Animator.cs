@@ -1,7 +1,8 @@
 // Stand-in for Unity (UnityEngine): an Animator without animation data. It keeps what it is told (the
-// state of each layer, parameters, layer weights, IK goals); a state lasts one second, so its
+// state of each layer, float and bool parameters, layer weights); a state lasts one second, so its
 // normalizedTime grows by 1 a second, and a CrossFade is in transition for its duration in seconds.
-// Root motion is zero. GetBoneTransform finds the descendant named like the bone (e.g. "Spine").
+// Root motion is zero; integer parameters, IK goals and target matching are taken and kept by none.
+// GetBoneTransform finds the descendant named like the bone (e.g. "Spine").
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -26,31 +27,7 @@ namespace UnityEngine
 
     public enum HumanBodyBones
     {
-        Hips,
-        LeftUpperLeg,
-        RightUpperLeg,
-        LeftLowerLeg,
-        RightLowerLeg,
-        LeftFoot,
-        RightFoot,
-        Spine,
-        Chest,
-        Neck,
-        Head,
-        LeftShoulder,
-        RightShoulder,
-        LeftUpperArm,
-        RightUpperArm,
-        LeftLowerArm,
-        RightLowerArm,
-        LeftHand,
-        RightHand,
-        LeftToes,
-        RightToes,
-        LeftEye,
-        RightEye,
-        Jaw,
-        UpperChest = 54
+        Spine
     }
 
     public struct MatchTargetWeightMask
@@ -75,11 +52,6 @@ namespace UnityEngine
 
         public int shortNameHash { get; private set; }
         public float normalizedTime { get; private set; }
-
-        public bool IsName(string name)
-        {
-            return Animator.StringToHash(name) == shortNameHash;
-        }
     }
 
     public class Animator : Behaviour
@@ -97,19 +69,11 @@ namespace UnityEngine
         readonly Dictionary<int, Layer> layers = new Dictionary<int, Layer>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-        readonly Vector3[] ikPositions = new Vector3[4];
-        readonly Quaternion[] ikRotations = new Quaternion[4];
-        readonly float[] ikPositionWeights = new float[4];
-        readonly float[] ikRotationWeights = new float[4];
-        float matchEnd;
 
         public Vector3 deltaPosition
         {
             get { return Vector3.zero; }
         }
-
-        public bool isMatchingTarget { get; private set; }
 
         // FNV-1a (32 bit) of the name.
         public static int StringToHash(string name)
@@ -232,13 +196,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value)
         {
-            ints[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            int value;
-            return ints.TryGetValue(name, out value) ? value : 0;
         }
 
         public void ApplyBuiltinRootMotion()
@@ -248,50 +205,23 @@ namespace UnityEngine
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition)
         {
-            ikPositions[(int)goal] = goalPosition;
-        }
-
-        public Vector3 GetIKPosition(AvatarIKGoal goal)
-        {
-            return ikPositions[(int)goal];
         }
 
         public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation)
         {
-            ikRotations[(int)goal] = goalRotation;
-        }
-
-        public Quaternion GetIKRotation(AvatarIKGoal goal)
-        {
-            return ikRotations[(int)goal];
         }
 
         public void SetIKPositionWeight(AvatarIKGoal goal, float value)
         {
-            ikPositionWeights[(int)goal] = value;
-        }
-
-        public float GetIKPositionWeight(AvatarIKGoal goal)
-        {
-            return ikPositionWeights[(int)goal];
         }
 
         public void SetIKRotationWeight(AvatarIKGoal goal, float value)
         {
-            ikRotationWeights[(int)goal] = value;
         }
 
-        public float GetIKRotationWeight(AvatarIKGoal goal)
-        {
-            return ikRotationWeights[(int)goal];
-        }
-
-        // Nothing is moved (there is no animation data); it is only matching until the base layer's
-        // state reaches targetNormalizedTime.
+        // Nothing is moved (there is no animation data).
         public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime, float targetNormalizedTime = 1f)
         {
-            isMatchingTarget = true;
-            matchEnd = targetNormalizedTime;
         }
 
         public Transform GetBoneTransform(HumanBodyBones humanBoneId)
@@ -329,10 +259,6 @@ namespace UnityEngine
             {
                 l.time += dt;
                 l.transition = System.MathF.Max(0f, l.transition - dt);
-            }
-            if (isMatchingTarget && GetLayer(0).time >= matchEnd)
-            {
-                isMatchingTarget = false;
             }
             List<MonoBehaviour> scripts = new List<MonoBehaviour>();
             foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())

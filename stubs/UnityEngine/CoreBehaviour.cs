@@ -39,11 +39,6 @@ namespace UnityEngine
                 EngineHost.StopRoutines(this, null, routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            EngineHost.StopRoutines(this, null, null);
-        }
-
         public void Invoke(string methodName, float time)
         {
             EngineHost.AddInvoke(this, methodName, time, -1f);
@@ -62,11 +57,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             EngineHost.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineHost.IsInvoking(this, methodName);
         }
     }
 
@@ -148,12 +138,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public int buildIndex;
-        public string name;
-    }
-
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex)
@@ -164,11 +148,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName)
         {
             EngineHost.pendingScene = EngineHost.SceneIndex(sceneName);
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene { buildIndex = EngineHost.activeScene, name = EngineHost.SceneName(EngineHost.activeScene) };
         }
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo[]> methods = new Dictionary<string, MethodInfo[]>();
         internal static int hold;
         internal static int pendingScene = -1;
-        internal static int activeScene = -1;
 
         public static float FrameTime = 0.02f;
         public static string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-stand-in");
@@ -55,11 +54,6 @@ namespace UnityEngine
                     return s.Key;
             Debug.LogError("Scene '" + name + "' couldn't be loaded: not registered");
             return -1;
-        }
-
-        internal static string SceneName(int index)
-        {
-            return scenes.TryGetValue(index, out KeyValuePair<string, Action> s) ? s.Key : null;
         }
 
         public static void Build(Action builder)
@@ -126,7 +120,6 @@ namespace UnityEngine
             prefabs.Clear();
             hold = 0;
             pendingScene = -1;
-            activeScene = -1;
             FrameTime = 0.02f;
             Time.time = 0f;
             Time.deltaTime = 0f;
@@ -212,7 +205,6 @@ namespace UnityEngine
             foreach (GameObject go in SceneObjects())
                 if (go.transform.parent == null && !go.keep)
                     DestroyObject(go);
-            activeScene = index;
             Build(scene.Value);
         }
 
@@ -527,11 +519,6 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour owner, string method)
         {
             invokes.RemoveAll(s => s.owner == owner && (method == null || s.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(s => s.owner == owner && s.method == method);
         }
 
         static void RunInvokes()

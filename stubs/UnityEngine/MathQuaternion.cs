@@ -110,7 +110,7 @@ namespace UnityEngine
             {
                 return FromToRotation(Vector3.forward, f);
             }
-            r.Normalize();
+            r = Vector3.Normalize(r);
             Vector3 u = Vector3.Cross(f, r);
             return FromAxes(r, u, f);
         }

@@ -35,14 +35,6 @@ namespace UnityEngine
         public Vector3 size = Vector3.one;
     }
 
-    public enum CollisionFlags
-    {
-        None = 0,
-        Sides = 1,
-        Above = 2,
-        Below = 4
-    }
-
     // No ground is looked for: the controller always counts as grounded and never falls.
     public class CharacterController : Collider
     {
@@ -58,15 +50,6 @@ namespace UnityEngine
                 transform.position += new Vector3(speed.x, 0f, speed.z) * Time.deltaTime;
             }
             return true;
-        }
-
-        public CollisionFlags Move(Vector3 motion)
-        {
-            if (enabled)
-            {
-                transform.position += motion;
-            }
-            return CollisionFlags.Below;
         }
     }
 
