@@ -183,6 +183,7 @@ public static class MenuScene
         CreateMatchSubPage create = Make.Add<CreateMatchSubPage>(t, "CreateMatch");
         create.roomName = Make.Add<InputField>(create.transform, "RoomName");
         create.Mode = Make.Add<Dropdown>(create.transform, "MatchMode");
+        create.Mode.value = (int)OneShotMP.GameMode.TDM; // the options follow GameMode: 0 free for all, 1 team deathmatch
         create.MaxPlayer = Make.Add<Dropdown>(create.transform, "MaxPlayers");
 
         MatchRoomInfo list = Make.Add<MatchRoomInfo>(t, "MatchList");

@@ -30,7 +30,7 @@ public class CreateMatchSubPage : MonoBehaviour {
         // index also gives 8.
         int _maxPlayerIndex = getMaxPlayer(MaxPlayer.value);
 
-        PhotonNetworkManager.GetInstance().CreateRoom(1, _maxPlayerIndex, _roomName, "m");
+        PhotonNetworkManager.GetInstance().CreateRoom(_modeIndex, _maxPlayerIndex, _roomName, "m");
     }
 
     

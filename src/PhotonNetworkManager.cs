@@ -25,6 +25,7 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
         if (instance != null)
         {
             DestroyImmediate(this);
+            return;
         }
         instance = this;
     }
@@ -39,7 +40,11 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
     {
         if (PhotonNetwork.connected)
         {
+            // The new region is connected once the disconnect has completed (OnDisconnectedFromPhoton).
+            shouldReconnectToRegion = true;
+            reconnectRegion = (int)_region;
             PhotonNetwork.Disconnect();
+            return;
         }
 
         PhotonNetwork.player.NickName = AuthManager.AccountInfo.Username;
@@ -142,7 +147,9 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
 
     public void JoinMatch(int Mode)
     {
-        PhotonNetwork.JoinRandomRoom(null, 0);
+        ExitGames.Client.Photon.Hashtable expectedProperties = new ExitGames.Client.Photon.Hashtable();
+        expectedProperties.Add(PropertiesKeys.GameMode, (byte)Mode);
+        PhotonNetwork.JoinRandomRoom(expectedProperties, 0);
         MainMenu.GetInstance().ShowPopUp("Finding Game...");
     }
 
@@ -250,6 +257,11 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
     public void OnDisconnectedFromPhoton()
     {
         isConnected = false;
+        if (shouldReconnectToRegion)
+        {
+            shouldReconnectToRegion = false;
+            Connect((CloudRegionCode)reconnectRegion);
+        }
     }
 
     public void OnReceivedRoomListUpdate()
@@ -269,6 +281,10 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
         if (errorCode == "32760")
         {
             MainMenu.GetInstance().OpenPopUp("No game found!");
+        }
+        else
+        {
+            MainMenu.GetInstance().OpenPopUp("Finding Game Failed");
         }
     }
 

@@ -20,6 +20,16 @@ public class LobbyTests : GameTest
         Assert.False(Active("LoadingPopUp"));
         Assert.Equal(ClientState.JoinedLobby, PhotonNetwork.connectionStateDetailed);
 
+        // A second manager waking leaves the first in place; switching region waits for the disconnect.
+        PhotonNetworkManager manager = PhotonNetworkManager.GetInstance();
+        new UnityEngine.GameObject("Another").AddComponent<PhotonNetworkManager>();
+        Assert.Same(manager, PhotonNetworkManager.GetInstance());
+        Run("call MultiplayerPage SelectRegion 1");
+        Run("wait 0.5");
+        Assert.Equal(CloudRegionCode.us, PhotonNetwork.networkingPeer.CloudRegion);
+        Assert.Equal(ClientState.JoinedLobby, PhotonNetwork.connectionStateDetailed);
+        Assert.False(Active("LoadingPopUp"));
+
         PhotonServer.Online = false;
         Run("call MultiplayerPage SelectRegion 0");
         Assert.True(Active("MultiplayerPage/Region"));
@@ -58,17 +68,27 @@ public class LobbyTests : GameTest
         Run("call CreateMatch CreateMatch");
         Assert.Equal("Match name already exist, try a different Match name", Text("MessagePopUp"));
         Assert.Null(PhotonNetwork.room);
+
+        // Another name, with free for all picked in the mode dropdown.
+        Run("type RoomName Free");
+        Run("set MatchMode 0");
+        Run("call CreateMatch CreateMatch");
+        Run("wait 1");
+        Assert.Equal((byte)0, PhotonNetwork.room.CustomProperties["GameMode"]);
     }
 
     [Fact]
     public void JoinRandomMatchEntersOpenRoom()
     {
         Connect();
-        Run("call MultiplayerPage JoinRandomMatch 0");
+        Run("call MultiplayerPage JoinRandomMatch 1");
         Assert.Equal("No game found!", Text("MessagePopUp"));
 
+        // The open room is a team deathmatch (1): a free-for-all search (0) does not find it.
         Run("peer room Open 6");
         Run("call MultiplayerPage JoinRandomMatch 0");
+        Assert.Equal("No game found!", Text("MessagePopUp"));
+        Run("call MultiplayerPage JoinRandomMatch 1");
         Run("wait 1");
         Assert.Equal("Open", PhotonNetwork.room.Name);
         Assert.False(PhotonNetwork.isMasterClient);

@@ -78,7 +78,7 @@ public class MatchTests : GameTest
     {
         LobbyTests.Connect();
         Run("peer room Hosted 6");
-        Run("call MultiplayerPage JoinRandomMatch 0");
+        Run("call MultiplayerPage JoinRandomMatch 1");
         Run("wait 1");
         Assert.Contains(PhotonServer.Sent, m => m.Method == "ValidateMatch" && m.Target == PhotonTargets.MasterClient && (int)m.Args[0] == PhotonNetwork.player.ID);
 

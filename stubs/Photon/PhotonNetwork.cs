@@ -45,7 +45,7 @@ public static class PhotonNetwork
 
     public static bool connected
     {
-        get { return state != ClientState.PeerCreated && state != ClientState.ConnectingToMasterserver && state != ClientState.Disconnected; }
+        get { return state != ClientState.PeerCreated && state != ClientState.ConnectingToMasterserver && state != ClientState.Disconnecting && state != ClientState.Disconnected; }
     }
 
     public static ClientState connectionStateDetailed
@@ -112,16 +112,18 @@ public static class PhotonNetwork
         return true;
     }
 
+    // Completes on a later frame: until then the state is Disconnecting and a connect is refused.
     public static void Disconnect()
     {
-        if (state == ClientState.PeerCreated || state == ClientState.Disconnected) return;
+        if (state == ClientState.PeerCreated || state == ClientState.Disconnecting || state == ClientState.Disconnected) return;
         queue.Clear();
         bool wasInRoom = room != null;
         LeaveRoom();
-        state = ClientState.Disconnected;
+        state = ClientState.Disconnecting;
         networkingPeer.CloudRegion = CloudRegionCode.none;
         Post(() =>
         {
+            state = ClientState.Disconnected;
             if (wasInRoom) EngineHost.Broadcast("OnLeftRoom");
             EngineHost.Broadcast("OnDisconnectedFromPhoton");
         });

@@ -33,6 +33,7 @@ public enum ClientState
     JoinedLobby,
     Joining,
     Joined,
+    Disconnecting,
     Disconnected
 }
 
