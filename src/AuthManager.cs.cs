@@ -229,11 +229,15 @@ public class AuthManager : Manager<AuthManager>
             AccountInfo.TitleInfo = new UserTitleInfo();
 
             // An HTTP code of 0 means no response arrived at all; other errors leave noConnection
-            // unchanged and raise no event.
+            // unchanged and fail the login.
             if (accountInfoError.HttpCode == 0)
             {
                 DebugMessage(accountInfoError.ErrorMessage);
                 noConnection = true;
+            }
+            else
+            {
+                callVoidEvent_String(onLoginFail, accountInfoError.ErrorMessage);
             }
         }, null, null);
     }
@@ -244,6 +248,7 @@ public class AuthManager : Manager<AuthManager>
     public void LogOut()
     {
         loggedIn = false;
+        isGuest = false;
         Manager<CharacterManager>.GetInstance().ClearData();
         Manager<WeaponManager>.GetInstance().ClearData();
         Manager<UserManager>.GetInstance().ClearData();
@@ -343,9 +348,9 @@ public class AuthManager : Manager<AuthManager>
     {
         if (OnEarlyLogin_FAIL != null)
         {
-            // Only HTTP 400 is reported as a missing connection; other errors pass the server
-            // message through.
-            if (obj.HttpCode == 400)
+            // Only HTTP 0 (no response) is reported as a missing connection; other errors pass the
+            // server message through.
+            if (obj.HttpCode == 0)
             {
                 OnEarlyLogin_FAIL("No Connection Detected!");
             }

@@ -111,9 +111,9 @@ public class CharacterManager : Manager<CharacterManager>
 
         List<CharacterData> saveData = charData.allCharacters;
 
-        // selectedIndex is only updated on a match, so a stale index from before stays if the
-        // saved selection is absent.
+        // selectedIndex is only updated on a match; with the saved selection absent it stays -1.
         selectedCharacter = charData.selectedCharacter;
+        selectedIndex = -1;
         for (int i = 0; i < saveData.Count;i++)
         {
             if (_allCharacters.ContainsKey(saveData[i].characterID))

@@ -57,14 +57,15 @@ public class TeamSelectionPage : Page {
 	}
 
 	/// <summary>
-	/// Any page event while loading returns to selection, but the count refresh stopped by PickTeam
-	/// is not restarted.
+	/// Any page event while loading returns to selection and restarts the count refresh stopped by
+	/// PickTeam.
 	/// </summary>
 	public override void OnPageEvent(int eventType)
 	{
 		if(pageState == PageState.Loading)
 		{
 			SetState(PageState.Selection);
+			InvokeRepeating("UpdateCount", 0f, 1f);
 		}
 	}
 
@@ -78,12 +79,11 @@ public class TeamSelectionPage : Page {
 		// Loading first: on the master a full team's TeamFull runs at once and brings the
 		// selection back.
 		SetState(PageState.Loading);
+		CancelInvoke("UpdateCount");
 
 		MatchNetworkManager.GetInstance().
 		SelectTeam(choice);
 		lastSelectionTime = (int)Time.time;
-
-		CancelInvoke("UpdateCount");
 
 	}
 

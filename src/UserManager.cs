@@ -127,19 +127,19 @@ public class UserManager : Manager<UserManager>
 
         
         int currentXP = 0;
-        currentXP = 0;
+        currentXP = XP;
         stats.Add(new StatisticUpdate { StatisticName = "XP", Value = (_new ? 0 : currentXP) }); //the updated value
 
 
         
         int kill = 0;
-        kill = 0;
+        kill = KillCount;
         stats.Add(new StatisticUpdate { StatisticName = "KillCount", Value = (_new ? 0 : kill) }); //the updated value
 
 
         
         int death = 0;
-        death = 0;
+        death = DeathCount;
         stats.Add(new StatisticUpdate { StatisticName = "DeathCount", Value = (_new ? 0 : death) }); //the updated value
 
         return stats;
@@ -156,7 +156,7 @@ public class UserManager : Manager<UserManager>
             },
             error => {
                 Debug.Log(error.ErrorMessage);
-                initializer.loadedCurrency = false;
+                initializer.loadedStats = false;
                 if(error.HttpCode == 0)
                 {
                     Manager<AuthManager>.Instance.LostConnection();
@@ -574,6 +574,10 @@ public class UserManager : Manager<UserManager>
             },
             error => 
             {
+                // The changes stay pending, so the next save sends them again.
+                dataToSave.Stats |= data.ContainsKey("UserStatData");
+                dataToSave.character |= data.ContainsKey("UserCharacterData");
+                dataToSave.weapon |= data.ContainsKey("UserWeaponData");
                 if(error.HttpCode == 0)
                 {
                     Manager<AuthManager>.Instance.LostConnection();
@@ -621,6 +625,10 @@ public class UserManager : Manager<UserManager>
             error =>
             {
                 Debug.Log("Error");
+                if(error.HttpCode == 0)
+                {
+                    Manager<AuthManager>.Instance.LostConnection();
+                }
             }
         );
     }

@@ -157,7 +157,7 @@ public class WeaponManager : Manager<WeaponManager>
         }
 
 
-        selectedWeapons = defaultWeapons;
+        selectedWeapons = new WeaponSelection { primarySelection = defaultWeapons.primarySelection, secondarySelection = defaultWeapons.secondarySelection };
 
     }
 
@@ -249,7 +249,7 @@ public class WeaponManager : Manager<WeaponManager>
             }
         }
 
-        selectedWeapons = defaultWeapons;
+        selectedWeapons = new WeaponSelection { primarySelection = defaultWeapons.primarySelection, secondarySelection = defaultWeapons.secondarySelection };
 
         WeaponSaveData _Save = new WeaponSaveData
         {

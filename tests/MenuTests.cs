@@ -83,6 +83,14 @@ public class MenuTests : GameTest
         Assert.Equal(Manager<CharacterManager>.Instance.selectedCharacter, Saved("amy", "UserCharacterData").GetProperty("selectedCharacter").GetString());
         Assert.Equal("rifle_01", Saved("amy", "UserWeaponData").GetProperty("selectedWeapons").GetProperty("primarySelection").GetString());
 
+        // Stats gained since are sent as they are, and kept.
+        UserManager user = Manager<UserManager>.Instance;
+        user.XP = 1500;
+        Run("call Managers UpdateStats false");
+        Run("wait 0.5");
+        Assert.Equal(1500, Server("amy").GetProperty("Statistics").GetProperty("XP").GetInt32());
+        Assert.Equal(1500, user.XP);
+
         Run("call SettingPage LogOut");
         Register();
         Assert.True(Active("RegisterPanel"));
@@ -137,6 +145,14 @@ public class MenuTests : GameTest
         Assert.True(characters.isUnlocked(characters.selectedCharacter));
         Assert.True(Weapon("rifle_01").unlocked && Weapon("pistol_01").unlocked);
         Assert.False(Weapon("rifle_02").unlocked || Weapon("pistol_02").unlocked);
+
+        // The guest's choice leaves the defaults that a new account starts with.
+        Manager<WeaponManager>.Instance.UnlockWeapon("rifle_02");
+        Run("call Managers SelectWeapon 1 true");
+        Run("call SettingPage LogOut");
+        Register();
+        Assert.False(Weapon("rifle_02").unlocked);
+        Assert.Equal("rifle_01", Manager<WeaponManager>.Instance.selectedWeapons.primarySelection);
     }
 
     [Fact]
@@ -276,6 +292,13 @@ public class MenuTests : GameTest
         Run("call StorePage BuyGem 0");
         Assert.Equal("Must be logged in to buy Gems", Text("MessagePopUp"));
         Assert.Equal("10", Text("StorePage/Gems"));
+
+        // The guest logs out and amy logs in: no longer a guest.
+        Run("call SettingPage LogOut");
+        Login("amy", "pass");
+        Run("call MainPage OpenPanel 5");
+        Run("call StorePage BuyCoin 0");
+        Assert.Equal("Buy 1200 coin?", Text("MessagePopUp"));
     }
 
     [Fact]
@@ -398,7 +421,7 @@ public class MenuTests : GameTest
         PlayFabServer.Offline = true;
         Run("wait 0.2");
         Assert.True(Active("MessagePopUp"));
-        Assert.Equal("Cannot reach the PlayFab server", Text("MessagePopUp"));
+        Assert.Equal("No Connection Detected!", Text("MessagePopUp"));
         Assert.False(Active("HomePage"));
     }
 
