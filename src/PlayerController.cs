@@ -60,6 +60,8 @@ public class PlayerController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (!hasInit || isProxy)
+            return;
         for (int i = 0; i < inputEvents.Count; i++)
         {
             if (CF2Input.GetButtonDown(inputEvents[i].buttonName))

@@ -235,6 +235,11 @@ public class MatchTests : GameTest
         PhotonServer.Serialize(Peer("Bob"), view, local + new Vector3(0f, 0f, 2f), 0f, (byte)2, 0f);
         Run("wait 0.2");
         Assert.True(Model(bob).localPosition.z > local.z + 0.5f);
+
+        // Ann's copy, whose state has not come yet, leaves the local melee button alone.
+        Run("peer join Ann 2");
+        Run("peer spawn Ann 0 0 4");
+        Assert.DoesNotContain("Exception", Run("press Fire1"));
     }
 
     [Fact]
