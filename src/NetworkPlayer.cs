@@ -194,7 +194,7 @@ public class NetworkPlayer : Photon.PunBehaviour
     {
         if (!m_RotationModel.SynchronizeEnabled)
             return;
-        Quaternion tr = Quaternion.Euler(new Vector3(playerTransform.localRotation.x, m_RotationControl.GetYRotation(playerTransform.localRotation.y), playerTransform.localRotation.z));
+        Quaternion tr = Quaternion.Euler(new Vector3(playerTransform.localRotation.eulerAngles.x, m_RotationControl.GetYRotation(playerTransform.localRotation.eulerAngles.y), playerTransform.localRotation.eulerAngles.z));
         playerTransform.localRotation = Quaternion.Lerp(playerTransform.localRotation, tr, Time.deltaTime * m_RotationModel.rotSpeed);
         m_TurnAmount = Quaternion.Angle(playerTransform.localRotation, tr) / 60;
         m_TurnAmount *= playerTransform.localRotation.eulerAngles.y <= tr.eulerAngles.y ? 1 : -1;
