@@ -32,6 +32,7 @@ public class DeathAbility : Ability
 
         if (hadIk == true)
         {
+            motionController.UseHand_IK(true);
             hadIk = false;
         }
     }
