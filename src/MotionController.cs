@@ -299,7 +299,7 @@ public class MotionController : MonoBehaviour {
         }
         else
         {
-            // Despite the weight argument, the ramp only rises toward 1 at _dampTime per second.
+            // The ramp moves toward weight at _dampTime per second.
             layerMatch.MatchLayer(layer, weight, _dampTime);
         }
     }
@@ -352,6 +352,7 @@ public class MotionController : MonoBehaviour {
         private float dampTime;
         private int matchLayer;
         private float weight;
+        private float targetWeight;
         private Animator animator;
         public LayerMatch(Animator anim)
         {
@@ -369,6 +370,7 @@ public class MotionController : MonoBehaviour {
         public void MatchLayer(int layer, float weight, float smoothTime)
         {
             matchLayer = layer;
+            targetWeight = weight;
             dampTime = smoothTime;
             matchLayerWeight = true;
         }
@@ -379,15 +381,15 @@ public class MotionController : MonoBehaviour {
                 return;
 
             weight = animator.GetLayerWeight(matchLayer);
-            // dampTime acts as a rate, not a duration. Example: 2 per second lifts the weight from
+            // dampTime acts as a rate, not a duration. Example: 2 per second moves the weight from
             // 0 to 1 in 0.5 s.
-            weight += Time.deltaTime * dampTime;
+            weight = Mathf.MoveTowards(weight, targetWeight, Time.deltaTime * dampTime);
             weight = Mathf.Clamp(weight, 0f, 1f);
             animator.SetLayerWeight(matchLayer, weight);
 
-            // The ramp finishes only on reaching 1, so a zero or negative rate keeps it running
-            // indefinitely.
-            if (weight >= 1f)
+            // The ramp finishes only on reaching the target, so a zero or negative rate short of it
+            // keeps it running indefinitely.
+            if (weight == targetWeight)
                 matchLayerWeight = false;
         }
     }

@@ -32,6 +32,11 @@ namespace UnityEngine
             return Clamp(value, 0f, 1f);
         }
 
+        public static float MoveTowards(float current, float target, float maxDelta)
+        {
+            return Abs(target - current) <= maxDelta ? target : current + (target > current ? maxDelta : -maxDelta);
+        }
+
         public static float Lerp(float a, float b, float t)
         {
             return a + (b - a) * Clamp01(t);
