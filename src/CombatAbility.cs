@@ -271,6 +271,7 @@ public class CombatAbility : Ability
     {
         // Clears the target so the next activation does not turn toward an old enemy.
         currentEnemy = null;
+        transitioning = false;
 
         motionController.applyRootMotion(false);
 
@@ -289,6 +290,7 @@ public class CombatAbility : Ability
         // Casts along the stick direction, or forward when there is no input, so the player steers
         // which enemy is locked. boxScale is used as half extents. A miss keeps the current
         // target.
+        transitioning = false;
         if (Physics.BoxCast(startPos, halfExt, desiredVelocity.normalized, out ray, ori, rayDistance, enemyMask))
         {
             // transitioning is true only when locking onto a different enemy.
