@@ -143,7 +143,7 @@ public class WeaponObject : MonoBehaviour
         playerInventory.WeaponReloading();
         gun.ReloadGun();
         // Hand IK is dropped during reload and, if usesIK, restored after reloadIkTime seconds.
-        mController.UseHand_IK(false, true);
+        DisableIK(true);
         mController.crossFade(mecHash.Reload(fireType), 0.15f, 4);
 
         if (usesIK)
