@@ -69,7 +69,7 @@ public class MessageFeed : MonoBehaviour {
 
 		// Entry i is drawn by widget i. Index 0 is the newest because new entries are inserted at
 		// the front.
-		for(int i = 0; i < m_KillFeed.Count; i++)
+		for(int i = m_KillFeed.Count - 1; i >= 0; i--)
 		{
 			// The refresh flag forces this pass to run after an insert, so every widget is redrawn
 			// once the entries have shifted.
@@ -106,7 +106,7 @@ public class MessageFeed : MonoBehaviour {
 
 	private void UpdateChatFeed()
 	{
-		for(int i = 0; i < m_chatFeed.Count; i++)
+		for(int i = m_chatFeed.Count - 1; i >= 0; i--)
 		{
 			
 			if(m_chatFeed[i].m_Timer > 0 || c_Rephresh)
