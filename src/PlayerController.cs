@@ -90,7 +90,7 @@ public class PlayerController : MonoBehaviour
         myTransform.localPosition = Vector3.zero;
         myTransform.localRotation = Quaternion.identity;
         myTransform.localScale = Vector3.one;
-        player.layer = 10;
+        myTransform.gameObject.layer = 10;
         ShareInit();
         damageReceiver.onDeath += OnDeath;
         damageReceiver.OnDamaged += OnDamage;
@@ -115,7 +115,7 @@ public class PlayerController : MonoBehaviour
         myTransform.localPosition = Vector3.zero;
         myTransform.localRotation = Quaternion.identity;
         myTransform.localScale = Vector3.one;
-        player.layer = 10;
+        myTransform.gameObject.layer = 10;
         ShareInit();
         _teamIndicator.Init(MatchNetworkManager.GetInstance().OwnerPlayersTeam == netPlayer.myTeam, myTransform);
         pIinventory.InitializeInventory(motionController, this);
