@@ -171,10 +171,10 @@ public class AuthManager : Manager<AuthManager>
             Password = password,
             TitleId = PlayFabSettings.TitleId
         };
-        PlayFabClientAPI.LoginWithPlayFab(loginRequest, (LoginResult sucess) =>
+        PlayFabClientAPI.LoginWithPlayFab(loginRequest, (LoginResult success) =>
         {
             DebugMessage("Login Success");
-            HandleLoginResult(sucess.PlayFabId);
+            HandleLoginResult(success.PlayFabId);
         }, (PlayFabError error) => {
             callVoidEvent_String(onLoginFail, error.ErrorMessage);
             DebugMessage(error.ErrorMessage);
@@ -191,10 +191,10 @@ public class AuthManager : Manager<AuthManager>
             Password = password,
             Email = email
         };
-        PlayFabClientAPI.RegisterPlayFabUser(RegisterRequest, (RegisterPlayFabUserResult sucess) =>
+        PlayFabClientAPI.RegisterPlayFabUser(RegisterRequest, (RegisterPlayFabUserResult success) =>
         {
             Debug.Log("Register Success");
-            HandleLoginResult(sucess.PlayFabId);
+            HandleLoginResult(success.PlayFabId);
         }, (PlayFabError error) => {
             callVoidEvent_String(onRegisterFail, error.ErrorMessage);
             Debug.Log(error.ErrorMessage);
@@ -305,10 +305,10 @@ public class AuthManager : Manager<AuthManager>
         {
             Keys = titleDataKeys
         };
-        PlayFabClientAPI.GetTitleData(getTitleDataRequest, (sucess) =>
+        PlayFabClientAPI.GetTitleData(getTitleDataRequest, (success) =>
         {
             // Throws if the title data lacks the GAMEDATA key.
-            GameData data = JsonUtility.FromJson<GameData>(sucess.Data["GAMEDATA"]);
+            GameData data = JsonUtility.FromJson<GameData>(success.Data["GAMEDATA"]);
             // Versions are compared as exact strings, so "0.001" and "0.0010" count as different.
             if (data.version != GameVersion)
             {

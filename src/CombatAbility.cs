@@ -66,7 +66,7 @@ public class CombatAbility : Ability
 
     private bool attack;
 
-    private RaycastHit ray;
+    private RaycastHit enemyHit;
 
     /// <summary>
     /// initial function called, used to initalize all variables needed for this ablitiy
@@ -291,11 +291,11 @@ public class CombatAbility : Ability
         // which enemy is locked. boxScale is used as half extents. A miss keeps the current
         // target.
         transitioning = false;
-        if (Physics.BoxCast(startPos, halfExt, desiredVelocity.normalized, out ray, ori, rayDistance, enemyMask))
+        if (Physics.BoxCast(startPos, halfExt, desiredVelocity.normalized, out enemyHit, ori, rayDistance, enemyMask))
         {
             // transitioning is true only when locking onto a different enemy.
-            transitioning = currentEnemy != ray.transform;
-            currentEnemy = ray.transform;
+            transitioning = currentEnemy != enemyHit.transform;
+            currentEnemy = enemyHit.transform;
         }
 
         return true;

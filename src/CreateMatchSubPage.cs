@@ -28,9 +28,9 @@ public class CreateMatchSubPage : MonoBehaviour {
         int _modeIndex = Mode.value;
         // Turns the dropdown index into a player cap; for example index 2 gives 8, and any unknown
         // index also gives 8.
-        int _maxPlayerIndex = getMaxPlayer(MaxPlayer.value);
+        int _maxPlayers = getMaxPlayer(MaxPlayer.value);
 
-        PhotonNetworkManager.GetInstance().CreateRoom(_modeIndex, _maxPlayerIndex, _roomName, "m");
+        PhotonNetworkManager.GetInstance().CreateRoom(_modeIndex, _maxPlayers, _roomName, "m");
     }
 
     

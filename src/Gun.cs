@@ -36,7 +36,7 @@ public class Gun : MonoBehaviour
 	public int roundsLeft;
 	public int ammoReserve;
 	public bool isPrimary = true;
-	private float checkLenght = 2;
+	private float checkLength = 2;
 
 	// state
 	protected bool initialize;
@@ -73,7 +73,7 @@ public class Gun : MonoBehaviour
 		ammoReserve = this.gunData.ammoReserve;
 		// Length of the muzzle obstruction probe: the 0.75 back offset plus 0.2 margin, so about
 		// 0.95 units whatever the muzzle position.
-		checkLenght = Mathf.Abs ((shootPoint.position + transform.forward * 0.75f - shootPoint.position).magnitude) + 0.2f;
+		checkLength = Mathf.Abs ((shootPoint.position + transform.forward * 0.75f - shootPoint.position).magnitude) + 0.2f;
 		MuzzleGo.SetActive (false);
 	}
 
@@ -119,25 +119,25 @@ public class Gun : MonoBehaviour
 			// Probe starts 0.75 behind the muzzle, so a wall the barrel already pokes through is
 			// hit here and the camera ray is skipped.
 			if (Physics.Raycast (shootPoint.position - shootPoint.forward * 0.75f, shootPoint.forward, out shotFromShootPointHit,
-				    checkLenght, (int)Manager<ImpactManager>.Instance.bulletLayerMask)) {
+				    checkLength, (int)Manager<ImpactManager>.Instance.bulletLayerMask)) {
 				LocalHit (shotFromShootPointHit);
-				Debug.DrawRay (shootPoint.position - shootPoint.forward * 0.75f, shootPoint.forward * checkLenght, Color.green, 1);
+				Debug.DrawRay (shootPoint.position - shootPoint.forward * 0.75f, shootPoint.forward * checkLength, Color.green, 1);
 			} else {
-				Debug.DrawRay (shootPoint.position - shootPoint.forward * 0.75f, shootPoint.forward * checkLenght, Color.red, 1);
+				Debug.DrawRay (shootPoint.position - shootPoint.forward * 0.75f, shootPoint.forward * checkLength, Color.red, 1);
 				Vector3 sprayDir = SprayDirection ();
 				// Spray is added in screen pixels to the screen centre, so the camera ray leaves
 				// the crosshair by up to the spray radius.
 				Ray ray = Camera.main.ScreenPointToRay (new Vector3 (Screen.width / 2f, Screen.height / 2f, 0f) + sprayDir);
-				Transform hitPoint = null;
+				Transform farAimTarget = null;
 				Vector3 bulletDir = Vector3.zero;
 				if (Physics.Raycast (ray, out shotFromCameraHit, 40, (int)Manager<ImpactManager>.Instance.bulletLayerMask)) {
 					bulletDir = (shotFromCameraHit.point - shootPoint.position).normalized;
 				} else {
 					// Nothing within 40 units of the camera ray, so the bullet aims at the far aim
 					// target, offset by the same spray in its local space.
-					hitPoint = CameraRig.GetInstance ().getFarAimTarget ();
-					Vector3 hitPoint2 = hitPoint.localPosition + sprayDir;
-					bulletDir = (hitPoint.TransformPoint (hitPoint2) - shootPoint.position).normalized;
+					farAimTarget = CameraRig.GetInstance ().getFarAimTarget ();
+					Vector3 sprayedPoint = farAimTarget.localPosition + sprayDir;
+					bulletDir = (farAimTarget.TransformPoint (sprayedPoint) - shootPoint.position).normalized;
 				}
 
 				Quaternion bulletRotation = Quaternion.LookRotation (bulletDir);

@@ -16,12 +16,12 @@ public class KillFeedMessage
 	public string message;
 	
 	
-	public KillFeedMessage(string t_Killer, string t_Killed, Color t_killerColor, Color tkilledColor, float t_Timer)
+	public KillFeedMessage(string t_Killer, string t_Killed, Color t_killerColor, Color t_KilledColor, float t_Timer)
 	{
 		m_Killer = t_Killer;
 		m_Killed = t_Killed;
 		m_killerColor = t_killerColor;
-		m_KilledColor = tkilledColor;
+		m_KilledColor = t_KilledColor;
 		m_Timer = t_Timer;
 	}
 
@@ -29,9 +29,9 @@ public class KillFeedMessage
 	/// Chat form: the sender gets a " : " suffix and the text goes in message, so m_Killed and
 	/// m_KilledColor are left at their defaults.
 	/// </summary>
-	public KillFeedMessage(string messanger, string t_message, Color t_color, float t_Timer)
+	public KillFeedMessage(string messenger, string t_message, Color t_color, float t_Timer)
 	{
-		m_Killer = messanger + " : ";
+		m_Killer = messenger + " : ";
 		message = t_message;
 		m_killerColor = t_color;
 		m_Timer = t_Timer;

@@ -11,12 +11,12 @@ public class MatchRoomInfo : MonoBehaviour {
 
     void Start()
     {
-        GetallRoom();
+        GetAllRooms();
     }
     /// <summary>
     /// Caches the RoomInfoEntity rows under roomHolder in their child order.
     /// </summary>
-    void GetallRoom()
+    void GetAllRooms()
     {
         if (!hasInit)
         {
@@ -36,7 +36,7 @@ public class MatchRoomInfo : MonoBehaviour {
     public void UpdateRoom(RoomInfo[] allRooms)
     {
         if (!hasInit)
-            GetallRoom();
+            GetAllRooms();
 
         for (int i = 0; i < allRoomList.Count; i++)
         {

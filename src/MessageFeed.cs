@@ -18,8 +18,8 @@ public class MessageFeed : MonoBehaviour {
 	public List<KillFeedMessage> m_chatFeed = new List<KillFeedMessage>();
 	public List<KillFeedWidget> chatFeedUI;
 
-	private bool k_Rephresh = false;
-	private bool c_Rephresh = false;
+	private bool k_Refresh = false;
+	private bool c_Refresh = false;
 
 	// Use this for initialization
 	public void Init () {
@@ -73,7 +73,7 @@ public class MessageFeed : MonoBehaviour {
 		{
 			// The refresh flag forces this pass to run after an insert, so every widget is redrawn
 			// once the entries have shifted.
-			if(m_KillFeed[i].m_Timer > 0 || k_Rephresh)
+			if(m_KillFeed[i].m_Timer > 0 || k_Refresh)
 			{
 				m_KillFeed[i].m_Timer -= Time.deltaTime;
 				// Alpha equals the seconds left, so the fade only shows during the final second.
@@ -82,7 +82,7 @@ public class MessageFeed : MonoBehaviour {
 				if(m_KillFeed[i].m_Timer > 0)
 				{
 					
-					if(!killFeedUI[i].GetGameObject().activeInHierarchy || k_Rephresh)
+					if(!killFeedUI[i].GetGameObject().activeInHierarchy || k_Refresh)
 					{
 						killFeedUI[i].GetGameObject().SetActive(true);
 						killFeedUI[i].Display(m_KillFeed[i].m_Killer, m_KillFeed[i].m_Killed, m_KillFeed[i].m_killerColor, m_KillFeed[i].m_KilledColor);
@@ -100,8 +100,8 @@ public class MessageFeed : MonoBehaviour {
 				}
 			}
 		}
-		if(k_Rephresh)
-			k_Rephresh = false;
+		if(k_Refresh)
+			k_Refresh = false;
 	}
 
 	private void UpdateChatFeed()
@@ -109,7 +109,7 @@ public class MessageFeed : MonoBehaviour {
 		for(int i = m_chatFeed.Count - 1; i >= 0; i--)
 		{
 			
-			if(m_chatFeed[i].m_Timer > 0 || c_Rephresh)
+			if(m_chatFeed[i].m_Timer > 0 || c_Refresh)
 			{
 				m_chatFeed[i].m_Timer -= Time.deltaTime;
 				chatFeedUI[i].getCanvas().alpha = m_chatFeed[i].m_Timer;
@@ -117,7 +117,7 @@ public class MessageFeed : MonoBehaviour {
 				if(m_chatFeed[i].m_Timer > 0)
 				{
 					
-					if(!chatFeedUI[i].GetGameObject().activeInHierarchy || c_Rephresh)
+					if(!chatFeedUI[i].GetGameObject().activeInHierarchy || c_Refresh)
 					{
 						chatFeedUI[i].GetGameObject().SetActive(true);
 						chatFeedUI[i].Display(m_chatFeed[i].m_Killer, m_chatFeed[i].message, m_chatFeed[i].m_killerColor);
@@ -136,8 +136,8 @@ public class MessageFeed : MonoBehaviour {
 			}
 		}
 
-		if(c_Rephresh)
-			c_Rephresh = false;
+		if(c_Refresh)
+			c_Refresh = false;
 	}
 	
 	public void OnKillFeed(string killerName, string deadPlayerName, Team killerTeam, int wep)
@@ -150,7 +150,7 @@ public class MessageFeed : MonoBehaviour {
 			m_KillFeed.Insert(0, new KillFeedMessage(killerName, deadPlayerName, getColor(killerTeam), getColor(deadPlayerTeam), killFeedTime));
 		}
 		
-		k_Rephresh = true;
+		k_Refresh = true;
 		
 		// One insert per call, so one trim keeps at most maxMessage entries. There must be more
 		// than maxMessage widgets for this index.
@@ -161,14 +161,14 @@ public class MessageFeed : MonoBehaviour {
 		}
 	}
 
-	public void OnChat(string pName, string pMessahe, Team pteam)
+	public void OnChat(string pName, string pMessage, Team pteam)
 	{
 		if(MatchNetworkManager.GetInstance().gameMode == GameMode.TDM)
 		{
-			m_chatFeed.Insert(0, new KillFeedMessage(pName, pMessahe, getColor(pteam), killFeedTime));
+			m_chatFeed.Insert(0, new KillFeedMessage(pName, pMessage, getColor(pteam), killFeedTime));
 		}
 		
-		c_Rephresh = true;
+		c_Refresh = true;
 		
 		if(m_chatFeed.Count > maxMessage)
 		{

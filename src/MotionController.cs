@@ -148,11 +148,11 @@ public class MotionController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns final once curr is within threashold of it, otherwise returns curr unchanged.
+    /// Returns final once curr is within threshold of it, otherwise returns curr unchanged.
     /// </summary>
-    float RangeMatch(float curr, float final, float threashold)
+    float RangeMatch(float curr, float final, float threshold)
     {
-        if (Mathf.Abs(final - curr) <= threashold) { curr = final; }
+        if (Mathf.Abs(final - curr) <= threshold) { curr = final; }
         return curr;
     }
 

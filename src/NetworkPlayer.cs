@@ -119,14 +119,14 @@ public class NetworkPlayer : Photon.PunBehaviour
     {
         byte pWep = (byte)Manager<WeaponManager>.GetInstance().selectedIndex.primarySelection;
         byte sWep = (byte)Manager<WeaponManager>.GetInstance().selectedIndex.secondarySelection;
-        byte currWEp = (byte)playerInventory.currIndex;
+        byte currWep = (byte)playerInventory.currIndex;
         byte stance = locoAbility.state == LocomotiveAbility.CharacterState.Crouch ? (byte)0 : (byte)1;
         bool isAim = locoAbility.isAiming;
         bool isDead = locoAbility.isDead;
         byte modelIndex = (byte)playerController.ModelIndex;
         byte skinIndex = (byte)playerController.skinIndex;
         PhotonPlayer p = PhotonPlayer.Find(callerID);
-        myPhotonView.RPC("InitializeState", p, pWep, sWep, currWEp, modelIndex, skinIndex, stance, isAim, isDead);
+        myPhotonView.RPC("InitializeState", p, pWep, sWep, currWep, modelIndex, skinIndex, stance, isAim, isDead);
     }
 
     [PunRPC]
@@ -276,33 +276,33 @@ public class NetworkPlayer : Photon.PunBehaviour
         Invoke("OpenSpawnPage", 5);
     }
 
-    void AimEvent(int var)
+    void AimEvent(int value)
     {
         byte code = (byte)PlayerNetworkEvents.AimEvent;
-        bool val = var == 0 ? false : true;
+        bool val = value != 0;
         myPhotonView.RPC("OnEvent", PhotonTargets.Others, code, val);
     }
 
-    void FireAimEvent(int var)
+    void FireAimEvent(int value)
     {
-        AimEvent(var);
+        AimEvent(value);
     }
 
-    void StateEvent(int var)
+    void StateEvent(int value)
     {
         byte code = (byte)PlayerNetworkEvents.StateChange;
-        byte[] content = { (byte)var };
+        byte[] content = { (byte)value };
         myPhotonView.RPC("OnEvent", PhotonTargets.Others, code, content);
     }
 
-    void FallEvent(int var)
+    void FallEvent(int value)
     {
     }
 
-    void StopEvent(int var)
+    void StopEvent(int value)
     {
         byte code = (byte)PlayerNetworkEvents.StopEvent;
-        byte[] content = { (byte)var };
+        byte[] content = { (byte)value };
         myPhotonView.RPC("OnEvent", PhotonTargets.Others, code, content);
     }
 
@@ -313,13 +313,13 @@ public class NetworkPlayer : Photon.PunBehaviour
         myPhotonView.RPC("OnEvent", PhotonTargets.Others, code, content);
     }
 
-    void FireEvent(int var)
+    void FireEvent(int value)
     {
         byte code = (byte)PlayerNetworkEvents.FireEvent;
         myPhotonView.RPC("OnEvent", PhotonTargets.Others, code, null);
     }
 
-    void ReloadEvent(int var)
+    void ReloadEvent(int value)
     {
         byte code = (byte)PlayerNetworkEvents.ReloadEvent;
         myPhotonView.RPC("OnEvent", PhotonTargets.Others, code, null);

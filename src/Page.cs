@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Page : MonoBehaviour
 {
-    protected GameObject pOject;
+    protected GameObject pObject;
 
     public virtual void Open(int index = 0)
     {

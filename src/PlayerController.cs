@@ -34,7 +34,7 @@ public class PlayerController : MonoBehaviour
     [HideInInspector]
     public MotionController motionController;
     private Animator _anim;
-    private PlayerInventory pIinventory;
+    private PlayerInventory playerInventory;
     private NetworkPlayer netPlayer;
     private DamageReceiver damageReceiver;
     private CharacterInfo characterInfo;
@@ -118,7 +118,7 @@ public class PlayerController : MonoBehaviour
         myTransform.gameObject.layer = 10;
         ShareInit();
         _teamIndicator.Init(MatchNetworkManager.GetInstance().OwnerPlayersTeam == netPlayer.myTeam, myTransform);
-        pIinventory.InitializeInventory(motionController, this);
+        playerInventory.InitializeInventory(motionController, this);
         damageReceiver.MasterInit(myTransform);
         hitboxController.InitializePlayerHitbox(true, this, damageReceiver, netPlayer);
         isProxy = true;
@@ -133,11 +133,11 @@ public class PlayerController : MonoBehaviour
         characterController = myTransform.GetComponent<CharacterController>();
         motionController = myTransform.GetComponent<MotionController>();
         motionController.Initialize(this);
-        pIinventory = GetComponent<PlayerInventory>();
+        playerInventory = GetComponent<PlayerInventory>();
         netPlayer = GetComponent<NetworkPlayer>();
         damageReceiver = GetComponent<DamageReceiver>();
         damageReceiver.Initialize(100);
-        pIinventory.InitializeInventory(motionController, this);
+        playerInventory.InitializeInventory(motionController, this);
         damageReceiver.MasterInit(myTransform);
         camRig = CameraRig.GetInstance();
         allAbilites = new List<Ability>();
@@ -156,7 +156,7 @@ public class PlayerController : MonoBehaviour
             {
                 allAbilites.Insert(2, ab);
             }
-            ab.Initialize(this, motionController,pIinventory);
+            ab.Initialize(this, motionController,playerInventory);
         }
         camRig = CameraRig.GetInstance();
     }
@@ -221,7 +221,7 @@ public class PlayerController : MonoBehaviour
 
     public void Disable(bool dead = false)
     {
-        pIinventory.DisableInven(true);
+        playerInventory.DisableInven(true);
         if (dead)
         {
             SetAbility(AbilityType.Dead);
@@ -231,7 +231,7 @@ public class PlayerController : MonoBehaviour
 
     public void Revive()
     {
-        pIinventory.DisableInven(false);
+        playerInventory.DisableInven(false);
         SetAbility();
     }
 

@@ -18,7 +18,7 @@ public class Weapon : MonoBehaviour
     {
     }
 
-    public void Equip(bool eqiup)
+    public void Equip(bool equip)
     {
     }
 

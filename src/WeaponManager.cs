@@ -180,9 +180,9 @@ public class WeaponManager : Manager<WeaponManager>
 
     public bool Beta_Unlock(int index, bool primaryWeapon)
     {
-        bool _unlockstate = primaryWeapon ? primaryWeapons[index].wepData.unlocked : secondaryWeapons[index].wepData.unlocked;
+        bool _unlockState = primaryWeapon ? primaryWeapons[index].wepData.unlocked : secondaryWeapons[index].wepData.unlocked;
 
-        if (_unlockstate)
+        if (_unlockState)
         {
             return false;
         }
