@@ -117,9 +117,6 @@ public class Ability : MonoBehaviour
     /// <param name="value">value to set this ability to; true = active, false = inactive</param>
     public void SetActive(bool value)
     {
-        // Always true, so the second branch is taken for every true value.
-        bool boolHolder = true;
-
         // if disabling ability
         if (value == false)
         {
@@ -131,7 +128,7 @@ public class Ability : MonoBehaviour
             active = value;
         }
         // if enabling ability
-        else if (value == boolHolder)
+        else
         {
             // set value
             active = value;

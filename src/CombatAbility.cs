@@ -56,7 +56,7 @@ public class CombatAbility : Ability
             // back to world space. With no input it falls back to forward.
             return m_desiredMovementDirection == Vector3.zero
             ? myTransform.forward
-            : myTransform.rotation * m_desiredMovementDirection * 1f;
+            : myTransform.rotation * m_desiredMovementDirection;
         }
     }
 
@@ -172,7 +172,7 @@ public class CombatAbility : Ability
         {
             hasNextAttack = true;
             // Toggles between 0 and 1. A value of -1 would become 0.
-            hitDir = hitDir == 0 ? hitDir = 1 : hitDir = 0;
+            hitDir = hitDir == 0 ? 1 : 0;
         }
         // DetectEnemy runs before PlayHitAnim so transitioning is already known when PlayHitAnim
         // sets root motion. The overlap from 0.55 to 0.6 lets a late press start the next swing at
@@ -200,8 +200,7 @@ public class CombatAbility : Ability
     {
         if (triggerSensor.GetDetectedCount() > 0)
         {
-            List<ZombieAI> hitEnemies = new List<ZombieAI>();
-            hitEnemies = triggerSensor.GetDetectedComponent<ZombieAI>();
+            List<ZombieAI> hitEnemies = triggerSensor.GetDetectedComponent<ZombieAI>();
 
             for (int i = 0; i < hitEnemies.Count; ++i)
             {
@@ -214,7 +213,7 @@ public class CombatAbility : Ability
 
     private void PlayHitAnim()
     {
-        motionController.applyRootMotion(transitioning ? false : true);
+        motionController.applyRootMotion(!transitioning);
 
         // The opening swing after enabling picks a random side.
         if (hitDir == -1)
@@ -303,30 +302,24 @@ public class CombatAbility : Ability
 
     private void UpdateInput()
     {
-        float val = new Vector2(CF2Input.GetAxis("Horizontal"), CF2Input.GetAxis("Vertical")).sqrMagnitude;
+        Vector3 input = new Vector3(CF2Input.GetAxis("Horizontal"), CF2Input.GetAxis("Vertical"), 0);
 
-        Vector3 val1 = Vector3.zero;
-
-        val1 = new Vector3(CF2Input.GetAxis("Horizontal"), CF2Input.GetAxis("Vertical"), 0);
-
-        if (val1.magnitude > 1)
-            val1 = val1.normalized;
+        if (input.magnitude > 1)
+            input = input.normalized;
 
         // Squares the magnitude for finer control near the centre: 0.5 becomes 0.25.
-        val1 = val1.normalized * Mathf.Pow(val1.magnitude, 2);
+        input = input.normalized * Mathf.Pow(input.magnitude, 2);
 
-        val1 = cameraTransform.rotation * val1;
+        input = cameraTransform.rotation * input;
 
         // The stick is first put in the camera's screen plane. This rotation then lays that plane
         // flat against the character's up axis, before the result is moved into local space.
-        var rotation2 = Quaternion.FromToRotation(Camera.main.transform.forward * -1f, myTransform.up);
+        var toCharacterUp = Quaternion.FromToRotation(Camera.main.transform.forward * -1f, myTransform.up);
 
-        val1 = rotation2 * val1;
+        input = toCharacterUp * input;
 
-        val1 = Quaternion.Inverse(myTransform.rotation) * val1;
+        input = Quaternion.Inverse(myTransform.rotation) * input;
 
-        val1 *= 1f;
-
-        desiredMovementDirection = val1;
+        desiredMovementDirection = input;
     }
 }

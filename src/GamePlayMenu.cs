@@ -96,7 +96,7 @@ public class GamePlayMenu : Page {
     }
     public void SendChat()
     {
-        if (string.IsNullOrEmpty(chatInput.text) || chatInput.text == string.Empty)
+        if (string.IsNullOrEmpty(chatInput.text))
             return;
 
         MatchNetworkManager.GetInstance().sendChat(chatInput.text);
@@ -106,7 +106,7 @@ public class GamePlayMenu : Page {
     public void Pause(int _pause)
     {
         // Any value other than 0 opens the pause menu.
-        bool gp_Pause = (_pause == 0) ? false : true;
+        bool gp_Pause = _pause != 0;
 
         pauseGO.SetActive(gp_Pause);
 

@@ -119,7 +119,7 @@ public class Gun : MonoBehaviour
 			// Probe starts 0.75 behind the muzzle, so a wall the barrel already pokes through is
 			// hit here and the camera ray is skipped.
 			if (Physics.Raycast (shootPoint.position - shootPoint.forward * 0.75f, shootPoint.forward, out shotFromShootPointHit,
-				    checkLength, (int)Manager<ImpactManager>.Instance.bulletLayerMask)) {
+				    checkLength, Manager<ImpactManager>.Instance.bulletLayerMask)) {
 				LocalHit (shotFromShootPointHit);
 				Debug.DrawRay (shootPoint.position - shootPoint.forward * 0.75f, shootPoint.forward * checkLength, Color.green, 1);
 			} else {
@@ -130,7 +130,7 @@ public class Gun : MonoBehaviour
 				Ray ray = Camera.main.ScreenPointToRay (new Vector3 (Screen.width / 2f, Screen.height / 2f, 0f) + sprayDir);
 				Transform farAimTarget = null;
 				Vector3 bulletDir = Vector3.zero;
-				if (Physics.Raycast (ray, out shotFromCameraHit, 40, (int)Manager<ImpactManager>.Instance.bulletLayerMask)) {
+				if (Physics.Raycast (ray, out shotFromCameraHit, 40, Manager<ImpactManager>.Instance.bulletLayerMask)) {
 					bulletDir = (shotFromCameraHit.point - shootPoint.position).normalized;
 				} else {
 					// Nothing within 40 units of the camera ray, so the bullet aims at the far aim

@@ -499,7 +499,7 @@ public class MatchNetworkManager : Photon.MonoBehaviour
         }
         else
         {
-            bool spaceInTeam = SpaceInTeam((Team)((pTeam == 1) ? Team.Red : Team.Blue));
+            bool spaceInTeam = SpaceInTeam((pTeam == 1) ? Team.Red : Team.Blue);
 
             if (!spaceInTeam)
             {
@@ -516,7 +516,7 @@ public class MatchNetworkManager : Photon.MonoBehaviour
 
         ExitGames.Client.Photon.Hashtable teamProp = new ExitGames.Client.Photon.Hashtable();
 
-        teamProp.Add("Team", (byte)pTeam);
+        teamProp.Add("Team", pTeam);
 
         cPlayer.SetCustomProperties(teamProp);
 
@@ -874,8 +874,8 @@ public class MatchNetworkManager : Photon.MonoBehaviour
     {
         if (gameMode == GameMode.TDM)
         {
-            _redScore = (int)(byte)PhotonNetwork.room.CustomProperties["RedScore"];
-            _blueScore = (int)(byte)PhotonNetwork.room.CustomProperties["BlueScore"];
+            _redScore = (byte)PhotonNetwork.room.CustomProperties["RedScore"];
+            _blueScore = (byte)PhotonNetwork.room.CustomProperties["BlueScore"];
         }
 
         if(UpdateRoomScore!=null)

@@ -145,7 +145,7 @@ public class NetworkPlayer : Photon.PunBehaviour
             hasInitProxy = true;
             return;
         }
-        bool stand = standCrouch == 0 ? true : false;
+        bool stand = standCrouch == 0;
         isCrouching = stand;
         ProxyStateChange(!stand, isAiming);
         isAiming = aim;
@@ -335,7 +335,7 @@ public class NetworkPlayer : Photon.PunBehaviour
         {
             case PlayerNetworkEvents.StateChange:
                 byte[] stance = (byte[])content;
-                bool stand = stance[0] == 0 ? true : false;
+                bool stand = stance[0] == 0;
                 isCrouching = stand;
                 ProxyStateChange(!stand, isAiming);
                 break;

@@ -48,7 +48,7 @@ public class SlideSelector : Manager<SlideSelector>
 		if (per > .5f) {
 			if (onSelectorChange != null) {
 				// Positive x (right swipe) passes true.
-				onSelectorChange (position > 0 ? true : false);
+				onSelectorChange (position > 0);
 			}
 		}
 

@@ -126,21 +126,15 @@ public class UserManager : Manager<UserManager>
         List<StatisticUpdate> stats = new List<StatisticUpdate>();
 
         
-        int currentXP = 0;
-        currentXP = XP;
-        stats.Add(new StatisticUpdate { StatisticName = "XP", Value = (_new ? 0 : currentXP) }); //the updated value
+        stats.Add(new StatisticUpdate { StatisticName = "XP", Value = (_new ? 0 : XP) }); //the updated value
 
 
         
-        int kill = 0;
-        kill = KillCount;
-        stats.Add(new StatisticUpdate { StatisticName = "KillCount", Value = (_new ? 0 : kill) }); //the updated value
+        stats.Add(new StatisticUpdate { StatisticName = "KillCount", Value = (_new ? 0 : KillCount) }); //the updated value
 
 
         
-        int death = 0;
-        death = DeathCount;
-        stats.Add(new StatisticUpdate { StatisticName = "DeathCount", Value = (_new ? 0 : death) }); //the updated value
+        stats.Add(new StatisticUpdate { StatisticName = "DeathCount", Value = (_new ? 0 : DeathCount) }); //the updated value
 
         return stats;
     }

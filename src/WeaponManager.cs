@@ -315,7 +315,6 @@ public class WeaponManager : Manager<WeaponManager>
     public string getSaveData()
     {
         List<WeaponData> allWeapons = new List<WeaponData>();
-        WeaponSelection _weaponSelect = selectedWeapons;
         for (int i = 0; i < primaryWeapons.Count; i++)
         {
             allWeapons.Add(primaryWeapons[i].wepData);
