@@ -229,7 +229,7 @@ public class MatchNetworkManager : Photon.MonoBehaviour
             {
                 if (!gameEnded)
                 {
-                    int victor = (gameMode == GameMode.TDM) ? (int)Winner_Team() : 3;
+                    int victor = (gameMode == GameMode.TDM) ? (int)Winner_Team() : (int)Team.Free;
 
                     myView.RPC("GameOver", PhotonTargets.All, victor);
 
@@ -410,7 +410,7 @@ public class MatchNetworkManager : Photon.MonoBehaviour
             {
                 ExitGames.Client.Photon.Hashtable teamProp = new ExitGames.Client.Photon.Hashtable();
 
-                teamProp.Add("Team", (byte)0);
+                teamProp.Add("Team", (byte)Team.None);
 
                 PhotonNetwork.playerList[i].SetCustomProperties(teamProp);
 
@@ -704,7 +704,7 @@ public class MatchNetworkManager : Photon.MonoBehaviour
             if (player == PhotonNetwork.player && !hasJoinedTeam
                 && prop.TryGetValue("Team", out playerTeam))
             {
-                if ((byte)playerTeam == 0)
+                if ((byte)playerTeam == (byte)Team.None)
                     return;
                 else
                 {
@@ -916,7 +916,7 @@ public class MatchNetworkManager : Photon.MonoBehaviour
 
         if (gameMode == GameMode.TDM)
         {
-            lastGameWon = (winner == 0) ? -1 : (OwnerPlayersTeam == (Team)winner) ? 1 : 0;
+            lastGameWon = (winner == (int)Team.None) ? -1 : (OwnerPlayersTeam == (Team)winner) ? 1 : 0;
 
             Manager<GameMenu>.Instance.OpenPage(GameMenuSpace.Pages.GameOver, lastGameWon);
         }

@@ -238,7 +238,7 @@ public class NetworkPlayer : Photon.PunBehaviour
 
     public void Revive(Vector3 position)
     {
-        byte eventcode = 21;
+        byte eventcode = (byte)PlayerNetworkEvents.Revive;
         if(isDisabled)
         {
             isDisabled = false;

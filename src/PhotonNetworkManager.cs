@@ -63,16 +63,16 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
     {
         switch (_region)
         {
-            case 1: return CloudRegionCode.us; break;
-            case 6: return CloudRegionCode.usw; break;
-            case 0: return CloudRegionCode.eu; break;
-            case 3: return CloudRegionCode.jp; break;
-            case 7: return CloudRegionCode.sa; break;
-            case 9: return CloudRegionCode.kr; break;
-            case 10: return CloudRegionCode.@in; break;
-            case 5: return CloudRegionCode.au; break;
-            case 8: return CloudRegionCode.cae; break;
-            case 2: return CloudRegionCode.asia; break;
+            case (int)Regions.US_East: return CloudRegionCode.us; break;
+            case (int)Regions.US_West: return CloudRegionCode.usw; break;
+            case (int)Regions.Europe: return CloudRegionCode.eu; break;
+            case (int)Regions.Japan: return CloudRegionCode.jp; break;
+            case (int)Regions.SouthAmerica: return CloudRegionCode.sa; break;
+            case (int)Regions.SouthKorea: return CloudRegionCode.kr; break;
+            case (int)Regions.India: return CloudRegionCode.@in; break;
+            case (int)Regions.Australia: return CloudRegionCode.au; break;
+            case (int)Regions.Canada_East: return CloudRegionCode.cae; break;
+            case (int)Regions.Asia: return CloudRegionCode.asia; break;
             default: return CloudRegionCode.none; break;
         }
     }

@@ -1,6 +1,5 @@
 /// <summary>
-/// Event codes of NetworkPlayer's OnEvent RPC. Revive must be 21: NetworkPlayer.Revive sends the
-/// raw code.
+/// Event codes of NetworkPlayer's OnEvent RPC.
 /// </summary>
 public enum PlayerNetworkEvents : byte
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using OneShotMP;
 
 public class RoomInfoEntity : MonoBehaviour {
 
@@ -61,9 +62,9 @@ public class RoomInfoEntity : MonoBehaviour {
     {
         switch (i)
         {
-            case 0:
+            case (int)GameMode.FFA:
                 return "Free for all";
-            case 1:
+            case (int)GameMode.TDM:
                 return "TeamDeathmatch";
             default:
                 return string.Empty;
