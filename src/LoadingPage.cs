@@ -27,8 +27,7 @@ public class LoadingPage : Page
 
 	public void Continue()
 	{
-		if(MatchNetworkManager.GetInstance().
-		   isReady)
+		if(MatchNetworkManager.GetInstance().isReady)
 		{
 			 Manager<GameMenu>.Instance.OpenPage(GameMenuSpace.Pages.TeamSelection, 0);
 		}
@@ -49,8 +48,7 @@ public class LoadingPage : Page
 		{
 			lastCheckTime = Time.time;
 			
-			if(MatchNetworkManager.GetInstance().
-			   isReady)
+			if(MatchNetworkManager.GetInstance().isReady)
 			{
 				Manager<GameMenu>.Instance.OpenPage(GameMenuSpace.Pages.TeamSelection, 0);
 			}

@@ -16,7 +16,7 @@ public class ScoreBoardPage : Page
     private List<PlayerBoard> redPlayers;
     private List<PlayerBoard> bluePlayers;
 
-    private GameMode GameMode;
+    private GameMode gameMode;
 
 
 
@@ -45,14 +45,11 @@ public class ScoreBoardPage : Page
 		
 		// Subscribes on every Open, so Close must run before a reopen or each handler is added
 		// twice.
-		MatchNetworkManager.GetInstance().
-		UpdateScoreBoard += UpdateScoreBoard;
-        MatchNetworkManager.GetInstance().
-		UpdateRoomScore += UpdateGameScore;
+		MatchNetworkManager.GetInstance().UpdateScoreBoard += UpdateScoreBoard;
+        MatchNetworkManager.GetInstance().UpdateRoomScore += UpdateGameScore;
 
         // The mode is cached here, and a mode change is not seen until the page reopens.
-        GameMode = MatchNetworkManager.GetInstance().
-		gameMode;
+        gameMode = MatchNetworkManager.GetInstance().gameMode;
 		
         // Only index 1 fills and shows the TDM board right away. Other indices wait for the next
         // score event.
@@ -70,17 +67,15 @@ public class ScoreBoardPage : Page
     {
         base.Close();
 		
-		MatchNetworkManager.GetInstance().
-		UpdateScoreBoard -= UpdateScoreBoard;
-        MatchNetworkManager.GetInstance().
-		UpdateRoomScore -= UpdateGameScore;
+		MatchNetworkManager.GetInstance().UpdateScoreBoard -= UpdateScoreBoard;
+        MatchNetworkManager.GetInstance().UpdateRoomScore -= UpdateGameScore;
 
         gameObject.SetActive(false);
     }
 	
     private void UpdateScoreBoard()
     {
-        if (GameMode == OneShotMP.GameMode.TDM)
+        if (gameMode == GameMode.TDM)
         {
             UpdateTDM();
         }
@@ -88,7 +83,7 @@ public class ScoreBoardPage : Page
 
     private void UpdateGameScore()
     {
-        if (GameMode == GameMode.TDM)
+        if (gameMode == GameMode.TDM)
         {
             int rScore = MatchNetworkManager.GetInstance().RedScore;
             int bScore = MatchNetworkManager.GetInstance().BlueScore;

@@ -18,7 +18,6 @@ public class SpawnPage : Page {
 	/// </summary>
 	public void Spawn()
 	{
-		MatchNetworkManager.GetInstance().
-		SpawnPlayer();
+		MatchNetworkManager.GetInstance().SpawnPlayer();
 	}
 }

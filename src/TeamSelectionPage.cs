@@ -81,22 +81,18 @@ public class TeamSelectionPage : Page {
 		SetState(PageState.Loading);
 		CancelInvoke("UpdateCount");
 
-		MatchNetworkManager.GetInstance().
-		SelectTeam(choice);
+		MatchNetworkManager.GetInstance().SelectTeam(choice);
 		lastSelectionTime = (int)Time.time;
 
 	}
 
 	private void UpdateCount()
 	{
-		int redC = MatchNetworkManager.GetInstance().
-		GetPlayerInRedCount;
-			int blueC = MatchNetworkManager.GetInstance().
-		GetPlayerInBlueCount;
+		int redC = MatchNetworkManager.GetInstance().GetPlayerInRedCount;
+		int blueC = MatchNetworkManager.GetInstance().GetPlayerInBlueCount;
 
 		// Per-team capacity is half the room maximum with integer division, so 9 gives 4.
-		int maxC = MatchNetworkManager.GetInstance().
-		GetMaxPlayers / 2;
+		int maxC = MatchNetworkManager.GetInstance().GetMaxPlayers / 2;
 
 		redCount.text = ("( "+ redC + " / " + maxC + " )");
 		blueCount.text = "( "+ blueC + " / " + maxC + " )" ;
